@@ -1,0 +1,69 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using PIG.LicenseManagers;
+using PIG.Managers;
+using PIG.Properties;
+using System;
+using System.IO;
+using PIG.Views;
+using PIG.Controls;
+
+namespace PIG.Commands {
+    /// <summary>
+    /// Saves the preview for the active family. Free users are rate limited by a timer.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    class PIGSaveCommand : IExternalCommand {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements) {
+
+            if (!RegisterManager.CheckLicense(commandData.Application.Application, LicensePermission.Free, showWarning: true))
+                return Result.Cancelled;
+
+            // CanRun is cleared after each successful save and is expected to be set again by the
+            // timer.
+            if (PIGExternalApp.LicensePermittion == LicensePermission.Free && !PIGExternalApp.CanRun) {
+                PIGDialogs.ShowOKDialog(Properties.Resources._SaveUpdatePreviewTimeInterval, PIGDialogStyle.Information);
+                return Result.Cancelled;
+            }
+
+            UIDocument uiDocument = commandData.Application.ActiveUIDocument;
+
+
+            Document document = uiDocument.Document;
+            try {
+                string originalPathName = document.PathName;
+                // Unsaved or read-only documents are first saved under a new path the user
+                // chooses.
+                if (string.IsNullOrWhiteSpace(originalPathName) || document.IsReadOnly || document.IsReadOnlyFile)
+                    uiDocument.SaveAs();
+                
+                string pathName = document.PathName;
+                // The user may cancel Save As, leaving no path.
+                if (string.IsNullOrWhiteSpace(pathName)) throw new Exception(Resources.FileInvalidPath);
+
+                using (PIGpreviewManager pM = new PIGpreviewManager(isFromAutoSave: false)) {
+                    string dirPath = Path.GetDirectoryName(pathName);
+
+                    bool overWriteRfaThumbnail = false; // If is setted to true, it will overwrite orignal image with editable being saved with pig; use it only to save back to original doc
+                    // Overwrites the family's own thumbnail only when it was saved back to its
+                    // original path.
+                    if (string.Equals(originalPathName, pathName))
+                        overWriteRfaThumbnail = true;
+
+                    pM.Execute(document, dirPath, includeCostInPig: false, showMessage: true, saveAsNew: false, overWriteRfaThumbnail: overWriteRfaThumbnail);
+                }
+            } catch (Exception exception) {
+                PIGDialogs.ShowOKDialog(Resources._FileNotSaved + "\n" + exception.Message, PIGDialogStyle.Error);
+                return Result.Cancelled;
+            }
+
+            // Restarting the timer starts a fresh wait interval from this save.
+            PIGExternalApp.CanRun = false;
+            PIGExternalApp.Timer.Stop();
+            PIGExternalApp.Timer.Start();
+
+            return Result.Succeeded;
+        }
+    }
+}

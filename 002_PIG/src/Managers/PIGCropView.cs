@@ -1,0 +1,120 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+using System.Linq;
+using PIG.Utils;
+
+namespace PIG.Managers
+{
+   public static class PIGCropView
+    {
+        /// <summary>
+        /// crop_expand_perc is a percentage of the content size. Example: a size of 2 at 150 gives
+        /// a half-width of 3.
+        /// </summary>
+        public static void Crop(View view, double crop_expand_perc)
+        {
+            view.CropBoxVisible = true;
+            view.CropBoxActive = true;
+            // Assumes a rectangular crop loop, so the first and third curve start points are
+            // opposite corners.
+            CurveLoop axisAlignedRectangle = view.GetCropRegionShapeManager().GetCropShape()[0];
+            Plane plane = Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin);
+
+            //Calculate crop size
+
+            double size = PIGCropView.GetCropViewSize(view);
+
+            size *= crop_expand_perc / 100;
+
+            List<XYZ> pts = new List<XYZ>();
+            foreach (Curve curve in axisAlignedRectangle)
+            {
+                pts.Add(curve.GetEndPoint(0));
+            }
+
+            XYZ halfv = pts[2].Subtract(pts[0]).Multiply(.5);
+            XYZ centroid2 = pts[0].Add(halfv).Project(plane);
+
+            // Shifts the square crop from the current crop centre toward the view origin. The huge
+            // Z range keeps depth from clipping anything.
+            XYZ viewOriginFix = view.Origin.Subtract(centroid2);
+
+            BoundingBoxXYZ boundingBoxXYZ = new BoundingBoxXYZ();
+            boundingBoxXYZ.Min = new XYZ(-size, -size, -99999).Subtract(viewOriginFix);
+            boundingBoxXYZ.Max = new XYZ(size, size, 99999).Subtract(viewOriginFix);
+
+            view.CropBox = boundingBoxXYZ;
+            view.CropBoxVisible = false;
+        }
+
+        /// <summary>
+        /// Returns 1 when fewer than two points are found. Otherwise it returns the larger
+        /// projected extent along the up and right directions.
+        /// </summary>
+        public static double GetCropViewSize(View view)
+        {
+            Document doc = view.Document;
+
+            LogicalOrFilter filter = new LogicalOrFilter(
+                new List<ElementFilter>()
+            {
+                new ElementClassFilter(typeof(FamilyInstance)),
+                new ElementClassFilter(typeof(GenericForm)),
+                new ElementClassFilter(typeof(CurveElement)),
+                new ElementClassFilter(typeof(FilledRegion))
+      });
+            var fc = new FilteredElementCollector(doc, view.Id)
+              .WhereElementIsNotElementType().WherePasses(filter);
+
+            var elements = fc.ToElements();
+
+            List<XYZ> bbpointList = new List<XYZ>();
+
+            foreach (Element el in elements)
+            {
+                var bbcoords = el.GetBoundingPoints(view);
+                if (bbcoords != null)
+                    bbpointList.AddRange(bbcoords);
+            }
+
+            //Calculation of size
+
+            if (bbpointList.Count <= 1)
+                return 1;
+
+            Plane plane = Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin);
+
+            Outline size = new Outline(bbpointList[0], bbpointList[0]);
+
+            foreach (var pt in bbpointList)
+            {
+                size.AddPoint(pt);
+            }
+            var centroid = bbpointList.GetCentroid().Project(plane);
+
+            XYZ minp = size.MinimumPoint.Project(plane);
+            XYZ maxp = size.MaximumPoint.Project(plane);
+
+            double sizeX = maxp.Subtract(minp).DotProduct(view.UpDirection);
+            double sizeY = maxp.Subtract(minp).DotProduct(view.RightDirection);
+
+            double halfsize = sizeX > sizeY ? sizeX : sizeY;
+
+            // Both edges are built with the same length halfsize, so A1 equals A2 and the result
+            // is halfsize.
+            XYZ p1 = centroid.Subtract(view.RightDirection.Multiply(halfsize / 2)).Subtract(view.UpDirection.Multiply(halfsize / 2));
+            XYZ p2 = centroid.Add(view.RightDirection.Multiply(halfsize / 2)).Subtract(view.UpDirection.Multiply(halfsize / 2));
+            XYZ p3 = centroid.Subtract(view.RightDirection.Multiply(halfsize / 2)).Add(view.UpDirection.Multiply(halfsize / 2));
+            XYZ p4 = centroid.Add(view.RightDirection.Multiply(halfsize / 2)).Add(view.UpDirection.Multiply(halfsize / 2));
+
+            double A1 = p1.DistanceTo(p2);
+            double A2 = p3.DistanceTo(p4);
+
+            if (A2 > A1)
+                return A2;
+
+            return A1;
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace PIG.Styles
+{
+    public partial class RevitSy : ResourceDictionary
+    {
+        /// <summary>
+        /// Code-behind for the x:Class of Revit.xaml; the dictionary has no entries.
+        /// </summary>
+        public RevitSy() { }
+    }
+}
