@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 using PIG.LicenseManagers;
 using PIG.Settings;
 using PIG.Properties;
-using Utils;
+using PIG.Utils;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Visual;
 using PIG.Commands;

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using PIG.Settings;
 using PIG.FamilyStorage;
 using PIG.Managers;
+using PIG.Utils;
 using Microsoft.VisualBasic.FileIO;
 
 using Autodesk.Revit.DB.Events;

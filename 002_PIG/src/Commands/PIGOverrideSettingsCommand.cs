@@ -24,7 +24,7 @@ namespace PIG.Commands {
             PIGExternalApp.Application = currentFamilyDoc.Application;
 
             PIGStorageManager storageManager = new PIGStorageManager();
-            storageManager.FamilyStorageSettings(currentFamilyDoc, showPigWindow: false, pigAll: true, origin: false);
+            storageManager.FamilyStorageSettings(currentFamilyDoc, closeDocAfter: false, isDocumentOpen: true, saveDocument: true);
 
             return Result.Succeeded;
         }

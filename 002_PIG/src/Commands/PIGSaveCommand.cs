@@ -42,16 +42,10 @@ namespace PIG.Commands {
                 // The user may cancel Save As, leaving no path.
                 if (string.IsNullOrWhiteSpace(pathName)) throw new Exception(Resources.FileInvalidPath);
 
-                using (PIGpreviewManager pM = new PIGpreviewManager(isFromAutoSave: false)) {
+                using (PIGpreviewManager pM = new PIGpreviewManager(loadFromCloud: false)) {
                     string dirPath = Path.GetDirectoryName(pathName);
 
-                    bool overWriteRfaThumbnail = false; // If is setted to true, it will overwrite orignal image with editable being saved with pig; use it only to save back to original doc
-                    // Overwrites the family's own thumbnail only when it was saved back to its
-                    // original path.
-                    if (string.Equals(originalPathName, pathName))
-                        overWriteRfaThumbnail = true;
-
-                    pM.Execute(document, dirPath, includeCostInPig: false, showMessage: true, saveAsNew: false, overWriteRfaThumbnail: overWriteRfaThumbnail);
+                    pM.Execute(document, dirPath, batchContext: false, canUseInternalOverrideSettings: true, isDocumentOpen: true);
                 }
             } catch (Exception exception) {
                 PIGDialogs.ShowOKDialog(Resources._FileNotSaved + "\n" + exception.Message, PIGDialogStyle.Error);

@@ -51,7 +51,7 @@ namespace PIG.LicenseManagers
 		/// <summary>
 		/// Url from API access point
 		/// </summary>
-		internal static string URL = "https://api.backendless.com";
+		internal static string URL = Environment.GetEnvironmentVariable("PIG_BACKEND_URL") ?? "https://api.backendless.com";
 
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace PIG.LicenseManagers
 		/// <param name="commandPermissionLevel"></param>
 		/// <returns></returns>
 		internal static bool CheckLicense(Autodesk.Revit.ApplicationServices.Application revitApp, LicensePermission commandPermissionLevel,
-					bool ShowLicensingDialogMessages = true)
+					bool showWarning = true)
 		{
 			// NotPermitted as the command's level means the command needs no license.
 			if (commandPermissionLevel == LicensePermission.NotPermitted) // if comaand is not restricted we dont restric the user
@@ -90,7 +90,7 @@ namespace PIG.LicenseManagers
 					}
 					else
 					{
-						if (ShowLicensingDialogMessages)
+						if (showWarning)
 						{
 							PIGDialogs.ShowOKDialog(PIGExternalApp.LicenseMessage, PIGDialogStyle.Information);
 						}
@@ -106,7 +106,7 @@ namespace PIG.LicenseManagers
 						// with the required level formatted into it.
 						if (PIGExternalApp.LicensePermittion > LicensePermission.NotPermitted)
 						{
-							if (ShowLicensingDialogMessages)
+							if (showWarning)
 							{
 								PIGDialogs.ShowOKDialog(string.Format(Resources._PermissionWarning, commandPermissionLevel), PIGDialogStyle.Information);
 							}
@@ -128,7 +128,7 @@ namespace PIG.LicenseManagers
 								{ return true; }
 								else
 								{
-									if (ShowLicensingDialogMessages)
+									if (showWarning)
 									{
 										PIGDialogs.ShowOKDialog(PIGExternalApp.LicenseMessage, PIGDialogStyle.Information);
 									}

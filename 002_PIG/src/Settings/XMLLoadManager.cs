@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using PIG.LicenseManagers;
-using PIGBackendless.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;

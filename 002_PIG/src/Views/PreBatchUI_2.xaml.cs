@@ -1,5 +1,4 @@
 using Microsoft.VisualBasic;
-using PIG.Backend;
 using PIG.Controls;
 using PIG.CustomControls;
 using PIG.FolderSelect;

@@ -3,8 +3,6 @@ using PIG.LicenseManagers;
 using PIG.Properties;
 using PIGBackendless;
 using PIGBackendless.Exception;
-using PIGDialogManager;
-using PIGDialogManager.Enums;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -29,7 +27,7 @@ namespace PIG.Views.License
             InitializeComponent();
 
             //Sets parent window
-            Styles.RevitParentWindow.Set(this);
+            RevitParentWindow.SetRevitAsParent(this);
 
             UserData = new LicenseManagers.UserRegisterFreeData();
             // The text boxes bind to UserData with PropertyChanged, so UserData already holds the
@@ -42,7 +40,7 @@ namespace PIG.Views.License
         private void FreeRegisterWindow_Loaded(object sender, RoutedEventArgs e)
         {
             //Disables Maximize button, resize and hide icon
-            Styles.RevitParentWindow.DisableMinim(this);
+            RevitParentWindow.HideMinimizeMaximizeButton(this);
 
             // The window always opens on the sign-up choice view, not on the form.
             SignupContext();

@@ -1,20 +1,18 @@
 using Autodesk.Revit.ApplicationServices;
 using PIG.LicenseManagers;
-using PIG.LicenseManagers.Backendless;
 using PIG.Properties;
 using PIG.Styles;
-using PIG.Views.Dialogs;
 using PIGBackendless;
 using PIGBackendless.Exception;
 using PIGBackendless.Persistence;
-using PIGExternalApp;
-using static PIGExternalApp.PIGExternalApp;
+using static PIG.PIGExternalApp;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Application = Autodesk.Revit.ApplicationServices.Application;
 
 namespace PIG.Views.License
 {
@@ -45,7 +43,7 @@ namespace PIG.Views.License
 
             // Needs the window handle, so it must run after InitializeComponent; it also makes the
             // Revit main window the owner.
-            RevitParentWindow.Set(this);
+            RevitParentWindow.SetRevitAsParent(this);
 
             this.RevitApp = revitApp;
             FetchUserData();
@@ -57,7 +55,7 @@ namespace PIG.Views.License
         /// </summary>
         private void FreeRegisterWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            RevitParentWindow.DisableMinim(this);
+            RevitParentWindow.HideMinimizeMaximizeButton(this);
             // No stored user or no single match on the server means the user must sign in first.
             if (this.UserRegisterData == null)
                 this.ActivationContext();
@@ -111,7 +109,7 @@ namespace PIG.Views.License
                 // Returning here keeps the ribbon buttons unchanged after a failed login.
                 return;
             }
-            PIGExternalApp.PIGExternalApp.SetButtonsVisibility();
+            PIGExternalApp.SetButtonsVisibility();
         }
 
         private void switchWIndow_MouseUp(object sender, MouseButtonEventArgs e)
@@ -353,7 +351,7 @@ namespace PIG.Views.License
                         userData = new UserRegisterFreeData(user.GetProperty("Permission").ToString());
                         userData.Expiration = (DateTime)user.GetProperty("Expiration");
                         userData.Email = user.Email;
-                        userData.Name = user.GetProperty("name") as string;
+                        userData.Name = user.GetProperty("Name") as string;
                         userData.LastName = user.GetProperty("LastName") as string;
                         this.UserRegisterData = userData;
                         return;

@@ -1,0 +1,36 @@
+using PIGBackendless;
+using PIGBackendless.Async;
+using PIGBackendless.Exception;
+
+namespace PIG.LicenseManagers
+{
+    /// <summary>
+    /// This computer's activation data: the user, the ids and add-in version that AdsClicks reads,
+    /// and the Revit version.
+    /// </summary>
+    class UserInfo : AdsClicks
+    {
+        public string RevitVersion { get; }
+
+        public UserInfo()
+        {
+        }
+
+        public UserInfo(string targetUser, Autodesk.Revit.ApplicationServices.Application revitApp)
+        {
+            User = targetUser;
+            RevitVersion = revitApp.VersionNumber;
+        }
+
+        /// <summary>
+        /// Records this computer's data online; the outcome is not waited for.
+        /// </summary>
+        public void StorePCData()
+        {
+            if (Backendless.Persistence == null) RegisterManager.ConnectApp();
+            Backendless.Persistence.Save(this, new AsyncCallback<UserInfo>(
+                delegate (UserInfo savedInfo) { },
+                delegate (BackendlessFault fault) { }));
+        }
+    }
+}
