@@ -309,6 +309,7 @@ namespace PIG.Managers
                         }
                     }
                 }
+                view.Settings = settings;
 
                 if (view.ShowDialog() == true)
                 {

@@ -1,0 +1,110 @@
+using PIG.Controls;
+using PIG.Managers;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PIG.CustomControls
+{
+    /// <summary>
+    /// The batch results list: one row per processed family, virtualized so long batches stay
+    /// responsive.
+    /// </summary>
+    public partial class FamilyListResultVirtualizedScroll : UserControl
+    {
+        /// <summary>
+        /// Raised, bubbling, whenever the selection of the list changes; SelectedItems is already
+        /// up to date then.
+        /// </summary>
+        public static readonly RoutedEvent SelectedItemsChangedEvent = EventManager.RegisterRoutedEvent(
+            "SelectedItemsChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(FamilyListResultVirtualizedScroll));
+
+        public event RoutedEventHandler SelectedItemsChanged
+        {
+            add { AddHandler(SelectedItemsChangedEvent, value); }
+            remove { RemoveHandler(SelectedItemsChangedEvent, value); }
+        }
+
+        /// <summary>
+        /// The results shown; the list box shows this object, so a new list replaces the rows.
+        /// </summary>
+        public IEnumerable<FamilyFileProcessedInfo> ItemsSource
+        {
+            get { return PART_ITEMSCONTROL.ItemsSource as IEnumerable<FamilyFileProcessedInfo>; }
+            set { PART_ITEMSCONTROL.ItemsSource = value; }
+        }
+
+        /// <summary>
+        /// The selected results, rebuilt on every selection change. Setting it does not change the
+        /// list box selection.
+        /// </summary>
+        public IList<FamilyFileProcessedInfo> SelectedItems { get; set; } = new List<FamilyFileProcessedInfo>();
+
+        /// <summary>
+        /// Families open in Revit before the batch; handed on so they are not closed.
+        /// </summary>
+        public string[] OpenedFamilyDocuments { get; set; }
+
+        public FamilyListResultVirtualizedScroll()
+        {
+            InitializeComponent();
+        }
+
+        public void ScrollToEnd()
+        {
+            int count = PART_ITEMSCONTROL.Items.Count;
+            if (count > 0)
+            {
+                PART_ITEMSCONTROL.ScrollIntoView(PART_ITEMSCONTROL.Items[count - 1]);
+            }
+        }
+
+        /// <summary>
+        /// Opens the override settings dialog for the selected results and shows the previews and
+        /// override marks the families have afterwards.
+        /// </summary>
+        public void OpenFamilyStorageSettings()
+        {
+            var selected = SelectedItems?.Where(f => f != null).ToList();
+            if (selected == null || selected.Count == 0)
+            {
+                return;
+            }
+
+            List<string> filePaths = selected.Select(f => f.FileName).ToList();
+            var results = new PIGStorageManager().FamilyStorageSettings(filePaths, closeDocsAfter: true, OpenedFamilyDocuments);
+
+            // Null after an error and empty after cancel: nothing to refresh then.
+            if (results == null || results.Count == 0)
+            {
+                return;
+            }
+
+            foreach (var result in results)
+            {
+                var item = selected.FirstOrDefault(f => string.Equals(f.FileName, result.FileName, StringComparison.OrdinalIgnoreCase));
+                if (item != null)
+                {
+                    item.Image = result.Image;
+                    item.IsOverriddernSettingUsed = result.IsOverriddernSettingUsed;
+                }
+            }
+
+            // The entries raise no change notifications, so the rows are rebuilt.
+            PART_ITEMSCONTROL.Items.Refresh();
+        }
+
+        private void PART_ITEMSCONTROL_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            SelectedItems = PART_ITEMSCONTROL.SelectedItems.OfType<FamilyFileProcessedInfo>().ToList();
+            RaiseEvent(new RoutedEventArgs(SelectedItemsChangedEvent, this));
+        }
+
+        private void OverrideSettings_Click(object sender, RoutedEventArgs e)
+        {
+            OpenFamilyStorageSettings();
+        }
+    }
+}

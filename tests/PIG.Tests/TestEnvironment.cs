@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+
+namespace PIG.Tests
+{
+    /// <summary>
+    /// Points the add-in's application data folder and its backend at temporary folders of this
+    /// run before any PIG class reads them.
+    /// </summary>
+    internal static class TestEnvironment
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "PIG.Tests." + Guid.NewGuid().ToString("N"));
+
+        static TestEnvironment()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "config"));
+            Directory.CreateDirectory(Path.Combine(Root, "backend"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            Environment.SetEnvironmentVariable("PIG_BACKEND_URL", new Uri(Path.Combine(Root, "backend")).AbsoluteUri);
+        }
+
+        public static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName;
+        }
+    }
+}
