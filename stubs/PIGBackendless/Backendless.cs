@@ -87,13 +87,14 @@ namespace PIGBackendless.Async
 {
     public class AsyncCallback<T>
     {
+        /// <summary>
+        /// No call of this stand-in fails, so the error handler is never called.
+        /// </summary>
         public AsyncCallback(System.Action<T> responseHandler, System.Action<BackendlessFault> errorHandler)
         {
             ResponseHandler = responseHandler;
-            ErrorHandler = errorHandler;
         }
 
         internal System.Action<T> ResponseHandler { get; }
-        internal System.Action<BackendlessFault> ErrorHandler { get; }
     }
 }

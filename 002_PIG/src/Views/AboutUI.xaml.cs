@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Windows;
 
@@ -30,27 +29,12 @@ namespace PIG.Views
 
         private void SupportMail_Click(object sender, RoutedEventArgs e)
         {
-            OpenLink("mailto:" + Properties.Resources.Links_SupportMail);
+            Process.Start("mailto:" + Properties.Resources.Links_SupportMail);
         }
 
         private void HelpDocument_Click(object sender, RoutedEventArgs e)
         {
-            OpenLink(HelpDocumentLink);
-        }
-
-        /// <summary>
-        /// Hands the link to the shell; a missing mail client or browser only shows the link.
-        /// </summary>
-        private static void OpenLink(string link)
-        {
-            try
-            {
-                Process.Start(link);
-            }
-            catch (Exception)
-            {
-                PIGDialogs.ShowOKDialog(link, PIGDialogStyle.Information);
-            }
+            Process.Start(HelpDocumentLink);
         }
     }
 }
