@@ -48,8 +48,8 @@ namespace PIG.Tests
             Storage storage = new Storage(fileName);
 
             Assert.True(storage.IsInitialized);
-            Image preview = storage.ThumbnailImage.GetPreviewAsImage();
-            Assert.Equal(new Size(3, 2), preview.Size);
+            using (Image preview = storage.ThumbnailImage.GetPreviewAsImage())
+                Assert.Equal(new Size(3, 2), preview.Size);
             Assert.Equal("20220301_1515(x64)", storage.BasicInfo.RevitBuild);
             Assert.Equal(-1, RevitVersion.GetRevitVersionFromBuildVersionString(storage.BasicInfo.RevitBuild));
             Assert.Equal(2023, RevitVersion.GetRevitVersionReadingStringFile(fileName));

@@ -1,5 +1,10 @@
 using System;
 using System.IO;
+using Xunit;
+
+// The tests set process environment variables (USERPROFILE, XDG_CONFIG_HOME, PIG_BACKEND_URL),
+// which is not safe while other threads read them, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PIG.Tests
 {
