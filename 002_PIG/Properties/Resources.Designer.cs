@@ -1,5 +1,6 @@
 //------------------------------------------------------------------------------
-// Strongly typed access to the strings of Resources.resx, as the ResX code generator writes it.
+// Strongly typed access to the strings of Resources.resx, written by hand in the form of the ResX
+// code generator's class, which WPF's temporary build of the XAML does not see.
 //------------------------------------------------------------------------------
 
 namespace PIG.Properties

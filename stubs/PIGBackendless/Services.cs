@@ -109,16 +109,16 @@ namespace PIGBackendless.Persistence
 {
     public class DataQueryBuilder
     {
-        private string whereClause;
-
         public static DataQueryBuilder Create()
         {
             return new DataQueryBuilder();
         }
 
+        /// <summary>
+        /// The stand-in's look-ups find no one, so the clause is not kept.
+        /// </summary>
         public DataQueryBuilder SetWhereClause(string whereClause)
         {
-            this.whereClause = whereClause;
             return this;
         }
     }

@@ -337,15 +337,9 @@ namespace Autodesk.Revit.DB
         private static readonly Dictionary<BuiltInCategory, string> Labels = new Dictionary<BuiltInCategory, string>
         {
             { BuiltInCategory.OST_GenericModel, "Generic Models" },
-            { BuiltInCategory.OST_Lines, "Lines" },
             { BuiltInCategory.OST_InvisibleLines, "<Invisible lines>" },
             { BuiltInCategory.OST_CLines, "Reference Planes" },
             { BuiltInCategory.OST_RefLines, "Reference Lines" },
-            { BuiltInCategory.OST_Dimensions, "Dimensions" },
-            { BuiltInCategory.OST_Constraints, "Constraints" },
-            { BuiltInCategory.OST_Levels, "Levels" },
-            { BuiltInCategory.OST_TextNotes, "Text Notes" },
-            { BuiltInCategory.OST_Views, "Views" },
             { BuiltInCategory.OST_StairsRailingBaluster, "Balusters" },
         };
 

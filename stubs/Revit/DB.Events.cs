@@ -1,7 +1,6 @@
 // Stand-in for the Autodesk Revit API (RevitAPI/RevitAPIUI): only the members PIG calls, in memory, no rendering.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB.Events
 {
@@ -52,33 +51,31 @@ namespace Autodesk.Revit.DB.Events
 
 namespace Autodesk.Revit.DB
 {
+    /// <summary>
+    /// The stand-in raises no failures, so there is never a message to delete or resolve.
+    /// </summary>
     public class FailuresAccessor
     {
-        // The stand-in raises no failures; the list stays empty.
-        private readonly List<FailureMessageAccessor> messages = new List<FailureMessageAccessor>();
-
         internal FailuresAccessor()
         {
         }
 
         public IList<FailureMessageAccessor> GetFailureMessages()
         {
-            return messages.ToList();
+            return new List<FailureMessageAccessor>();
         }
 
         public FailureSeverity GetSeverity()
         {
-            return messages.Count == 0 ? FailureSeverity.None : FailureSeverity.Warning;
+            return FailureSeverity.None;
         }
 
         public void DeleteWarning(FailureMessageAccessor failure)
         {
-            messages.Remove(failure);
         }
 
         public void ResolveFailure(FailureMessageAccessor failure)
         {
-            messages.Remove(failure);
         }
     }
 

@@ -121,7 +121,7 @@ namespace Autodesk.Revit.DB
 
         public void HideElementTemporary(ElementId elementId)
         {
-            temporaryHiddenElements.UnionWith(CheckElements(new[] { elementId }));
+            HideElementsTemporary(new[] { elementId });
         }
 
         public void HideCategoryTemporary(ElementId categoryId)

@@ -21,7 +21,7 @@ namespace PIG.Settings
         /// </summary>
         public bool ContainsCategory(long categoryId, out int index)
         {
-            index = AppliedCategoriesIds.IndexOf(categoryId);
+            index = AppliedCategories.IndexOf((BuiltInCategory)categoryId);
             return index >= 0;
         }
     }

@@ -15,17 +15,10 @@ namespace PIG.CustomControls
     public partial class FamilyListResultVirtualizedScroll : UserControl
     {
         /// <summary>
-        /// Raised, bubbling, whenever the selection of the list changes; SelectedItems is already
-        /// up to date then.
+        /// Raised whenever the selection of the list changes; SelectedItems is already up to date
+        /// then.
         /// </summary>
-        public static readonly RoutedEvent SelectedItemsChangedEvent = EventManager.RegisterRoutedEvent(
-            "SelectedItemsChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(FamilyListResultVirtualizedScroll));
-
-        public event RoutedEventHandler SelectedItemsChanged
-        {
-            add { AddHandler(SelectedItemsChangedEvent, value); }
-            remove { RemoveHandler(SelectedItemsChangedEvent, value); }
-        }
+        public event RoutedEventHandler SelectedItemsChanged;
 
         /// <summary>
         /// The results shown; the list box shows this object, so a new list replaces the rows.
@@ -67,7 +60,7 @@ namespace PIG.CustomControls
         /// </summary>
         public void OpenFamilyStorageSettings()
         {
-            var selected = SelectedItems?.Where(f => f != null).ToList();
+            IList<FamilyFileProcessedInfo> selected = SelectedItems;
             if (selected == null || selected.Count == 0)
             {
                 return;
@@ -99,7 +92,7 @@ namespace PIG.CustomControls
         private void PART_ITEMSCONTROL_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             SelectedItems = PART_ITEMSCONTROL.SelectedItems.OfType<FamilyFileProcessedInfo>().ToList();
-            RaiseEvent(new RoutedEventArgs(SelectedItemsChangedEvent, this));
+            SelectedItemsChanged?.Invoke(this, new RoutedEventArgs());
         }
 
         private void OverrideSettings_Click(object sender, RoutedEventArgs e)
