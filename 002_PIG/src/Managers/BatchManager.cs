@@ -92,10 +92,10 @@ namespace PIG.Managers
                 openOptions.Audit = UI.checkAudit.IsChecked.Value;
                 openOptions.AllowOpeningLocalByWrongUser = true;
 
-                // The counter continues from the upgrade count, so progress runs through both
-                // passes as one sequence. FilesToUpgrade is read without a null check, so
-                // ConfigureFiles must have run.
-                int i = FilesToUpgrade.Count;
+                // The counter continues from the count of upgraded (allowed) files, so progress
+                // runs through both passes as one sequence. FilesToUpgrade is read without a null
+                // check, so ConfigureFiles must have run.
+                int i = FilesToUpgrade.Count(f => f.IsAllowed);
                 foreach (FamilyFilePreProcessedInfo currentFamilyFileInfo in FilesToRun.Where(f => f.IsAllowed))
                 {
                     // Allowed files that are not marked for processing still advance the counter
@@ -135,14 +135,15 @@ namespace PIG.Managers
         }
 
         /// <summary>
-        /// Warnings are deleted and other failures are resolved. The final Continue overwrites any
-        /// ProceedWithCommit set inside the loop.
+        /// Warnings are deleted and other failures are resolved. A resolved failure leaves
+        /// ProceedWithCommit; otherwise the result is Continue.
         /// </summary>
         private void App_FailuresProcessing(object sender, FailuresProcessingEventArgs e)
         {
             FailuresAccessor fa = e.GetFailuresAccessor();
 
             var failList = fa.GetFailureMessages();
+            e.SetProcessingResult(FailureProcessingResult.Continue);
 
             foreach (FailureMessageAccessor f in failList)
             {
@@ -156,7 +157,6 @@ namespace PIG.Managers
                     e.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
                 }
             }
-            e.SetProcessingResult(FailureProcessingResult.Continue);
         }
 
         /// <summary>

@@ -890,16 +890,16 @@ namespace PIG.Views
         }
 
         /// <summary>
-        /// Replaces the ready line with the checked count. The total left in txtReadyFiles is
-        /// overwritten with " of ", so only the checked number is shown.
+        /// Replaces the ready line with the checked count in front of the ready total, as
+        /// "n of total files are ready for processing".
         /// </summary>
         private void ConfigureCount()
         {
             int countItemsChecked = FamilyToProcess.Where(f => f.IsAllowed).Count();
             if (countItemsChecked > 0)
             {
-                txtCheckedFiles.Text = countItemsChecked.ToString();
-                txtReadyFiles.Text = " of ";
+                txtCheckedFiles.Text = countItemsChecked.ToString() + " of ";
+                txtReadyFiles.Text = FamilyToProcess.Count.ToString() + " ";
                 txtReadyFilesComp.Text = "files are ready for processing";
                 imgReadyFiles.Source = Utils.Images.ConvertBitmapSource("checked.png");
             }
