@@ -255,7 +255,7 @@ namespace PIG
                 PIGRibbonContainer.Batch.Visible = false;
                 PIGRibbonContainer.PullButton.Visible = true;
             }
-            else if (LicensePermittion == LicensePermission.Advanced)
+            else if (LicensePermittion == LicensePermission.Free)
             {
                 PIGRibbonContainer.Refresh.Visible = false;
                 PIGRibbonContainer.License.Visible = false;

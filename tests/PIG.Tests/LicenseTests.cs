@@ -13,6 +13,7 @@ namespace PIG.Tests
         [InlineData("Ann", "Smith", "sec ret", "ann@docs.example", "ann@docs.example", nameof(Resources._PasswordCantHaveWhiteSpace))]
         [InlineData("Ann", "Smith", "abcd", "ann@docs.example", "ann@docs.example", nameof(Resources._LicensePasswordTooShort))]
         [InlineData("Ann", "Smith", "secret", "ann.docs.example", "ann.docs.example", nameof(Resources._LicenseEmailInvalid))]
+        [InlineData("Ann", "Smith", "secret", null, null, nameof(Resources._LicenseEmailInvalid))]
         [InlineData("Ann", "Smith", "secret", "ann@docs.example", "Ann@docs.example", nameof(Resources._LicenseEmailConfirmationMatch))]
         [InlineData("Ann", "Smith", "secret", "ann@docs.example", "ann@docs.example", null)]
         public void Validate_StopsAtTheFirstRuleTheSignUpFormBreaks(string name, string lastName, string password, string email, string emailConfirm, string expectedMessage)

@@ -7,17 +7,19 @@ using PIGBackendless.Async;
 using PIGBackendless.Exception;
 using System;
 using System.Data.Common;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Threading;
 
 namespace PIG.Commands {
     /// <summary>
-    /// Unlike the other ad buttons, this one only records the click for entry 4 and opens no link.
+    /// Handles entry 4 of the ad button list: opens its link, then records the click if online.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
     class Ad4 : IExternalCommand {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements) {
 
+            Process.Start(PIGExternalApp.adButtonsInfo[4].Link);
             if (RegisterManager.IsConnectedToInternet()) {
                 try {
                     // Stays as this marker when no saved user mail file exists.

@@ -12,10 +12,6 @@ namespace PIG.LicenseManagers {
         Desktop = 1,
         Batch = 2,
         /// <summary>
-        /// Shown like Desktop on the ribbon.
-        /// </summary>
-        Advanced = 3,
-        /// <summary>
         /// The highest level that gets the ad buttons; only NotConnected is above it.
         /// </summary>
         Error = 4,

@@ -442,7 +442,7 @@ namespace PIG.LicenseManagers
 			{
 				LicenseLogin loginWindow = new LicenseLogin(revitApp);
 				loginWindow.ShowDialog();
-
+				return;
 			}
 
 			ConnectApp();
@@ -858,8 +858,7 @@ namespace PIG.LicenseManagers
 		}
 
 		/// <summary>
-		/// Checks run in order and stop at the first failure, returning that message. Email must be
-		/// set first, because a null email throws.
+		/// Checks run in order and stop at the first failure, returning that message.
 		/// </summary>
 		public bool Validate(out string message)
 		{
@@ -897,7 +896,7 @@ namespace PIG.LicenseManagers
 				return false;
 			}
 
-			if (!email.Contains("@") || email.Split(new char[] { '@' }).Count() <= 1 || !email.Contains("."))
+			if (email == null || !email.Contains("@") || email.Split(new char[] { '@' }).Count() <= 1 || !email.Contains("."))
 			{
 				message = Resources._LicenseEmailInvalid;
 				return false;

@@ -410,7 +410,7 @@ namespace PIG.Views.License
                 return;
             }
 
-            if (string.IsNullOrEmpty(txtPassword.Password))
+            if (string.IsNullOrEmpty(txtResetPassword.Password))
             {
                 PIGDialogs.ShowOKDialog(PIG.Properties.Resources._LicensePasswordEmpty, PIGDialogStyle.Warning);
                 return;
