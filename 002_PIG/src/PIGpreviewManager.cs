@@ -327,7 +327,7 @@ namespace PIG
 
         public static bool IsValidBuiltInCategory(long categoryId)
         {
-            return Enum.IsDefined(typeof(BuiltInCategory), categoryId);
+            return Enum.IsDefined(typeof(BuiltInCategory), Enum.ToObject(typeof(BuiltInCategory), categoryId));
         }
 
 
@@ -760,7 +760,7 @@ namespace PIG
                     toUnhideIds.Add(new ElementId(BuiltInCategory.OST_Floors));
                     toUnhideIds.Add(new ElementId(BuiltInCategory.OST_Roofs));
                     toUnhideIds.Add(new ElementId(BuiltInCategory.OST_Walls));
-                    toHideIds.Add(new ElementId(BuiltInCategory.OST_BuildingPad));
+                    toUnhideIds.Add(new ElementId(BuiltInCategory.OST_BuildingPad));
                     toUnhideIds.Add(new ElementId(BuiltInCategory.OST_Ceilings));
 
                     LogicalOrFilter hostFilter = new LogicalOrFilter(new List<ElementFilter>() { new ElementCategoryFilter(BuiltInCategory.OST_Floors),

@@ -1,7 +1,7 @@
 // Stand-in for the Autodesk Revit API (RevitAPI/RevitAPIUI): only the members PIG calls, in memory, no rendering.
 namespace Autodesk.Revit.DB
 {
-    public enum BuiltInCategory : long
+    public enum BuiltInCategory
     {
         OST_Walls = -2000011,
         OST_Windows = -2000014,
