@@ -1,6 +1,6 @@
 // Stand-in for the Backendless service and its .NET SDK: only the members PIG calls. The licence
-// server refuses every call, sign-in refuses, user data finds no one, and files are kept under the
-// local folder that Backendless.URL names as a file: URI.
+// server refuses every call, sign-in refuses, user data finds no one, and files are kept by the
+// server at Backendless.URL (stubs/BackendlessServer).
 using System.Collections.Generic;
 using PIGBackendless.Exception;
 using PIGBackendless.Service;

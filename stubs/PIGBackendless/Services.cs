@@ -2,7 +2,7 @@
 // Backendless, with only the members PIG calls.
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Net;
 using PIGBackendless.Async;
 using PIGBackendless.Data;
 using PIGBackendless.Exception;
@@ -63,36 +63,38 @@ namespace PIGBackendless.Service
     }
 
     /// <summary>
-    /// Files live under the folder that Backendless.URL names as a file: URI, laid out as the
-    /// service lays out its file addresses: app id, API key, "files", then the path.
+    /// Files are kept by the server at Backendless.URL (stubs/BackendlessServer stands in for it),
+    /// at the addresses the service gives them: app id, API key, "files", then the path.
     /// </summary>
     public class FileService
     {
         public bool Exists(string path)
         {
-            string localPath = GetLocalPath(path);
-            return File.Exists(localPath) || Directory.Exists(localPath);
+            try
+            {
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadData(GetAddress(path));
+                }
+                return true;
+            }
+            catch (WebException ex) when ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound)
+            {
+                return false;
+            }
         }
 
         public void SaveFile(string path, byte[] fileContent, bool overwrite)
         {
-            string localPath = GetLocalPath(path);
-            if (!overwrite && File.Exists(localPath))
+            using (WebClient client = new WebClient())
             {
-                throw new BackendlessException("6003", "The file " + path + " already exists.");
+                client.UploadData(GetAddress(path), "PUT", fileContent);
             }
-            Directory.CreateDirectory(Path.GetDirectoryName(localPath));
-            File.WriteAllBytes(localPath, fileContent);
         }
 
-        private static string GetLocalPath(string path)
+        private static string GetAddress(string path)
         {
-            Uri root;
-            if (!Uri.TryCreate(Backendless.URL ?? "", UriKind.Absolute, out root) || !root.IsFile)
-            {
-                throw new BackendlessException("1300", "The backend at " + Backendless.URL + " cannot be reached: this stand-in keeps files only under a file: address.");
-            }
-            return Path.Combine(root.LocalPath, Backendless.AppId, Backendless.APIKey, "files", path.TrimStart('/'));
+            return Backendless.URL + "/" + Backendless.AppId + "/" + Backendless.APIKey + "/files/" + path.TrimStart('/');
         }
     }
 }

@@ -9,8 +9,8 @@ using Xunit;
 namespace PIG.Tests
 {
     /// <summary>
-    /// Points the add-in's application data folder and its backend at temporary folders of this
-    /// run before any PIG class reads them.
+    /// Points the add-in's application data folder at a temporary folder of this run, and its
+    /// backend at this machine, before any PIG class reads them.
     /// </summary>
     internal static class TestEnvironment
     {
@@ -19,9 +19,8 @@ namespace PIG.Tests
         static TestEnvironment()
         {
             Directory.CreateDirectory(Path.Combine(Root, "config"));
-            Directory.CreateDirectory(Path.Combine(Root, "backend"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("PIG_BACKEND_URL", new Uri(Path.Combine(Root, "backend")).AbsoluteUri);
+            Environment.SetEnvironmentVariable("PIG_BACKEND_URL", "http://localhost:8085");
         }
 
         public static string NewFolder()
