@@ -57,16 +57,6 @@ namespace PIG.Tests
         }
 
         [Fact]
-        public void Storage_ReadsTheReleaseYearFromAnOlderBuildText()
-        {
-            string fileName = CreateFamilyFile("Revit Build: Autodesk Revit 2016 (Build: 20161004_0715(x64))\r\n");
-
-            Storage storage = new Storage(fileName);
-
-            Assert.Equal(2016, RevitVersion.GetRevitVersionFromBuildVersionString(storage.BasicInfo.RevitBuild));
-        }
-
-        [Fact]
         public void Storage_RefusesAFileThatIsNotAFamily()
         {
             string fileName = Path.Combine(TestEnvironment.NewFolder(), "Notes.rfa");

@@ -26,7 +26,6 @@ namespace PIG.Tests
         {
             Document family = OpenFamily();
             PIGSettings settings = new PIGSettings();
-            settings.PIG3DViewSettings.PigViewType = PIGViewType.TopBackLeft;
             settings.PIG2DViewSettings.PIGScale = PIGScale.MetricFifty;
             settings.PIGgeneralSettings.CustomViewName = "Chair Preview";
             PIGOverrideSettings custom = new PIGOverrideSettings();

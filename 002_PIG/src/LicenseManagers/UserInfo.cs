@@ -5,13 +5,11 @@ using PIGBackendless.Exception;
 namespace PIG.LicenseManagers
 {
     /// <summary>
-    /// This computer's activation data: the user, the ids and add-in version that AdsClicks reads,
-    /// and the Revit version.
+    /// This computer's activation data: the user, and the ids and add-in version that AdsClicks
+    /// reads.
     /// </summary>
     class UserInfo : AdsClicks
     {
-        public string RevitVersion { get; }
-
         public UserInfo()
         {
         }
@@ -19,7 +17,6 @@ namespace PIG.LicenseManagers
         public UserInfo(string targetUser, Autodesk.Revit.ApplicationServices.Application revitApp)
         {
             User = targetUser;
-            RevitVersion = revitApp.VersionNumber;
         }
 
         /// <summary>

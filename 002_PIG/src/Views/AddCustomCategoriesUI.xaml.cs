@@ -3,7 +3,6 @@ using PIG.Controls;
 using PIG.Settings;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,10 +28,6 @@ namespace PIG.Views
         /// Null when the index given does not point into PIG3DoverrideSettingsList.
         /// </summary>
         private PIGOverrideSettings Appearance { get; set; }
-        /// <summary>
-        /// Copy of the appearance's view settings, put back when the window closes without OK.
-        /// </summary>
-        private PIGViewSettings OriginalViewSettings { get; set; }
         /// <summary>
         /// Every category of the chosen kind, in display order.
         /// </summary>
@@ -68,9 +63,6 @@ namespace PIG.Views
                 return;
             }
 
-            OriginalViewSettings = new PIGViewSettings();
-            CopyViewSettings(Appearance, OriginalViewSettings);
-
             AllCategories = isThreeD ? PIGCategoryInfo.GetThreeDPIGCategories() : PIGCategoryInfo.GetTwoDPIGCategories();
             var appliedIds = Appearance.AppliedCategoriesIds;
             // Categories of the other appearances get the already-used warning.
@@ -90,7 +82,6 @@ namespace PIG.Views
             }
 
             DataContext = Appearance;
-            this.Closing += AddCustomCategoriesUI_Closing;
         }
 
         private void AddCustomCategoriesUI_Loaded(object sender, RoutedEventArgs e)
@@ -144,30 +135,6 @@ namespace PIG.Views
                 Appearance.AppliedCategories = AppliedCategories.Select(c => (BuiltInCategory)c.Id).ToList();
             }
             DialogResult = true;
-        }
-
-        /// <summary>
-        /// Cancel, Escape and the title bar close undo the view setting changes made through the
-        /// bindings; the categories are only written on OK.
-        /// </summary>
-        private void AddCustomCategoriesUI_Closing(object sender, CancelEventArgs e)
-        {
-            if (DialogResult != true && Appearance != null && OriginalViewSettings != null)
-            {
-                CopyViewSettings(OriginalViewSettings, Appearance);
-            }
-        }
-
-        private static void CopyViewSettings(PIGViewSettings source, PIGViewSettings target)
-        {
-            target.PigViewType = source.PigViewType;
-            target.DisplayStyle = source.DisplayStyle;
-            target.DetailLevel = source.DetailLevel;
-            target.PIGScale = source.PIGScale;
-            target.Background3D = source.Background3D;
-            target.SkyColorValue = source.SkyColorValue;
-            target.HorizonColorValue = source.HorizonColorValue;
-            target.GroundColorValue = source.GroundColorValue;
         }
     }
 }
