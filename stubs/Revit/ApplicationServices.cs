@@ -15,7 +15,7 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Application(string versionNumber)
         {
-            VersionNumber = versionNumber ?? throw new ArgumentNullException(nameof(versionNumber));
+            VersionNumber = versionNumber;
             ControlledApplication = new ControlledApplication(this);
         }
 
@@ -29,8 +29,6 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Document OpenDocumentFile(string fileName)
         {
-            if (string.IsNullOrWhiteSpace(fileName))
-                throw new ArgumentException("The file name must not be empty.", nameof(fileName));
             Document document = documents.FirstOrDefault(d => string.Equals(d.PathName, fileName, StringComparison.OrdinalIgnoreCase));
             if (document == null)
             {
@@ -44,10 +42,6 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Document OpenDocumentFile(ModelPath modelPath, OpenOptions openOptions)
         {
-            if (modelPath == null)
-                throw new ArgumentNullException(nameof(modelPath));
-            if (openOptions == null)
-                throw new ArgumentNullException(nameof(openOptions));
             return OpenDocumentFile(modelPath.UserVisiblePath);
         }
 

@@ -13,9 +13,6 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        internal TransactionMode Mode { get; }
     }
 }

@@ -14,13 +14,13 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector(Document document)
         {
-            this.document = document ?? throw new ArgumentNullException(nameof(document));
+            this.document = document;
         }
 
         public FilteredElementCollector(Document document, ElementId viewId)
             : this(document)
         {
-            view = document.GetElement(viewId) as View ?? throw new ArgumentException("The id is not a view of the document.", nameof(viewId));
+            view = document.GetElement(viewId) as View;
         }
 
         public FilteredElementCollector OfClass(Type type)
@@ -41,8 +41,6 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector WherePasses(ElementFilter filter)
         {
-            if (filter == null)
-                throw new ArgumentNullException(nameof(filter));
             conditions.Add(filter.Passes);
             return this;
         }
@@ -92,8 +90,6 @@ namespace Autodesk.Revit.DB
 
         public ElementClassFilter(Type type)
         {
-            if (type == null || !typeof(Element).IsAssignableFrom(type))
-                throw new ArgumentException("The type is not an element class.", nameof(type));
             this.type = type;
         }
 
@@ -114,7 +110,7 @@ namespace Autodesk.Revit.DB
 
         public ElementCategoryFilter(ElementId categoryId)
         {
-            this.categoryId = categoryId ?? throw new ArgumentNullException(nameof(categoryId));
+            this.categoryId = categoryId;
         }
 
         internal override bool Passes(Element element)
@@ -129,8 +125,6 @@ namespace Autodesk.Revit.DB
 
         public LogicalOrFilter(IList<ElementFilter> filters)
         {
-            if (filters == null || filters.Count == 0 || filters.Contains(null))
-                throw new ArgumentException("The filter list is empty or holds null.", nameof(filters));
             this.filters = filters.ToList();
         }
 

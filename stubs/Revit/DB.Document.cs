@@ -71,8 +71,6 @@ namespace Autodesk.Revit.DB
         public Family OwnerFamily { get; }
         public Settings Settings { get; }
 
-        internal ICollection<ElementId> SelectedIds { get; set; } = new List<ElementId>();
-
         public Element GetElement(ElementId id)
         {
             return id == null ? null : elements.FirstOrDefault(e => e.Id == id);
@@ -80,11 +78,7 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> Delete(ElementId elementId)
         {
-            if (!CanDelete(elementId))
-                throw new ArgumentException("The element cannot be deleted.", nameof(elementId));
             elements.Remove(GetElement(elementId));
-            if (previewSettings.PreviewViewId == elementId)
-                previewSettings.PreviewViewId = new ElementId(-1);
             modified = true;
             return new List<ElementId> { elementId };
         }
@@ -111,17 +105,11 @@ namespace Autodesk.Revit.DB
         public void SaveAs(string filepath, SaveAsOptions options)
         {
             CheckOpen();
-            if (string.IsNullOrWhiteSpace(filepath))
-                throw new ArgumentException("The path must not be empty.", nameof(filepath));
-            if (options == null)
-                throw new ArgumentNullException(nameof(options));
             if (File.Exists(filepath) && !options.OverwriteExistingFile)
                 throw new FileArgumentAlreadyExistsException("The file \"" + filepath + "\" already exists.", nameof(filepath));
             Application.ControlledApplication.RaiseDocumentSavingAs(this, filepath);
             WriteFile(filepath);
             PathName = filepath;
-            if (options.PreviewViewId != null && previewSettings.IsViewIdValidForPreview(options.PreviewViewId))
-                previewSettings.PreviewViewId = options.PreviewViewId;
         }
 
         public bool Close(bool saveModified)
@@ -143,18 +131,13 @@ namespace Autodesk.Revit.DB
         public void ExportImage(ImageExportOptions options)
         {
             CheckOpen();
-            if (string.IsNullOrWhiteSpace(options.FilePath))
-                throw new ArgumentException("The export options have no file path.", nameof(options));
-            IList<ElementId> viewIds = options.ExportRange == ExportRange.SetOfViews ? options.ViewIds : new List<ElementId> { ActiveView?.Id };
-            if (viewIds.Count == 0 || viewIds.Any(id => !(GetElement(id) is View)))
-                throw new ArgumentException("The export options do not name views of this document.", nameof(options));
 
             // "C:\Lib\Door.rfa" exports the view as "C:\Lib\Door - 3D View - PIG.png".
             string basePath = options.FilePath;
             int dot = basePath.LastIndexOf('.');
             if (dot > basePath.LastIndexOfAny(new[] { '\\', '/' }))
                 basePath = basePath.Substring(0, dot);
-            foreach (ElementId viewId in viewIds)
+            foreach (ElementId viewId in options.ViewIds)
                 File.WriteAllBytes(basePath + ImageExportOptions.GetFileName(this, viewId) + ".png", BlankPng);
         }
 
@@ -234,28 +217,13 @@ namespace Autodesk.Revit.DB
     public class DocumentPreviewSettings
     {
         private readonly Document document;
-        private ElementId previewViewId = new ElementId(-1);
 
         internal DocumentPreviewSettings(Document document)
         {
             this.document = document;
         }
 
-        public ElementId PreviewViewId
-        {
-            get
-            {
-                return previewViewId;
-            }
-            set
-            {
-                if (value == null || (value.Value != -1 && !IsViewIdValidForPreview(value)))
-                    throw new ArgumentException("The view cannot be used for the preview.", nameof(value));
-                previewViewId = value;
-            }
-        }
-
-        internal bool ViewUpdateForced { get; private set; }
+        public ElementId PreviewViewId { get; set; } = new ElementId(-1);
 
         public bool IsViewIdValidForPreview(ElementId viewId)
         {
@@ -264,26 +232,21 @@ namespace Autodesk.Revit.DB
 
         public void ForceViewUpdate(bool forceViewUpdate)
         {
-            ViewUpdateForced = forceViewUpdate;
         }
     }
 
     public class Transaction : IDisposable
     {
         private readonly Document document;
-        private readonly string name;
         private bool started;
 
         public Transaction(Document document, string name)
         {
-            this.document = document ?? throw new ArgumentNullException(nameof(document));
-            this.name = name;
+            this.document = document;
         }
 
         public void Start()
         {
-            if (string.IsNullOrEmpty(name))
-                throw new InvalidOperationException("A transaction needs a name.");
             if (started)
                 throw new InvalidOperationException("The transaction has already been started.");
             started = true;
@@ -307,8 +270,6 @@ namespace Autodesk.Revit.DB
     {
         internal ModelPath(string path)
         {
-            if (string.IsNullOrWhiteSpace(path))
-                throw new ArgumentException("The path must not be empty.", nameof(path));
             UserVisiblePath = path;
         }
 
@@ -351,26 +312,25 @@ namespace Autodesk.Revit.DB
 
     public class ImageExportOptions : IDisposable
     {
-        internal IList<ElementId> ViewIds { get; private set; } = new List<ElementId>();
+        internal IList<ElementId> ViewIds { get; private set; }
 
         public ZoomFitType ZoomType { get; set; }
         public ExportRange ExportRange { get; set; }
-        public ImageFileType HLRandWFViewsFileType { get; set; } = ImageFileType.PNG;
-        public ImageFileType ShadowViewsFileType { get; set; } = ImageFileType.PNG;
-        public ImageResolution ImageResolution { get; set; } = ImageResolution.DPI_150;
-        public int PixelSize { get; set; } = 512;
+        public ImageFileType HLRandWFViewsFileType { get; set; }
+        public ImageFileType ShadowViewsFileType { get; set; }
+        public ImageResolution ImageResolution { get; set; }
+        public int PixelSize { get; set; }
         public FitDirectionType FitDirection { get; set; }
-        public string FilePath { get; set; } = "";
+        public string FilePath { get; set; }
 
         public void SetViewsAndSheets(IList<ElementId> viewsAndSheets)
         {
-            ViewIds = viewsAndSheets?.ToList() ?? throw new ArgumentNullException(nameof(viewsAndSheets));
+            ViewIds = viewsAndSheets.ToList();
         }
 
         public static string GetFileName(Document document, ElementId viewId)
         {
-            if (!(document.GetElement(viewId) is View view))
-                throw new ArgumentException("The id is not a view of the document.", nameof(viewId));
+            View view = (View)document.GetElement(viewId);
             string viewTypeLabel = view.ViewType == ViewType.ThreeD ? "3D View" : view.ViewType == ViewType.FloorPlan ? "Floor Plan" : "Elevation";
             return " - " + viewTypeLabel + " - " + view.Name;
         }

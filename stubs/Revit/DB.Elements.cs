@@ -96,24 +96,16 @@ namespace Autodesk.Revit.DB
 
         public Entity GetEntity(Schema schema)
         {
-            if (schema == null)
-                throw new ArgumentNullException(nameof(schema));
             return entities.TryGetValue(schema.GUID, out Entity entity) ? entity.Copy() : new Entity();
         }
 
         public void SetEntity(Entity entity)
         {
-            if (entity == null)
-                throw new ArgumentNullException(nameof(entity));
-            if (!entity.IsValid())
-                throw new ArgumentException("The entity is not valid.", nameof(entity));
             entities[entity.Schema.GUID] = entity.Copy();
         }
 
         public bool DeleteEntity(Schema schema)
         {
-            if (schema == null)
-                throw new ArgumentNullException(nameof(schema));
             return entities.Remove(schema.GUID);
         }
 
@@ -170,10 +162,9 @@ namespace Autodesk.Revit.DB
 
     public class GenericForm : Element
     {
-        internal GenericForm(Document document, Category category, string name, bool isSolid)
+        internal GenericForm(Document document, Category category, string name)
             : base(document, category, name)
         {
-            IsSolid = isSolid;
         }
 
         public bool IsSolid { get; }
@@ -181,10 +172,9 @@ namespace Autodesk.Revit.DB
 
     public class CurveElement : Element
     {
-        internal CurveElement(Document document, Category category, string name, Element lineStyle)
+        internal CurveElement(Document document, Category category, string name)
             : base(document, category, name)
         {
-            LineStyle = lineStyle;
         }
 
         public Element LineStyle { get; }
@@ -347,8 +337,6 @@ namespace Autodesk.Revit.DB
         {
             if (Labels.TryGetValue(builtInCategory, out string label))
                 return label;
-            if (!Enum.IsDefined(typeof(BuiltInCategory), builtInCategory))
-                throw new ArgumentException("Not a valid BuiltInCategory: " + (long)builtInCategory, nameof(builtInCategory));
             // "OST_FoodServiceEquipment" reads "Food Service Equipment".
             return Regex.Replace(builtInCategory.ToString().Substring(4), "(?<=[a-z])(?=[A-Z])", " ");
         }

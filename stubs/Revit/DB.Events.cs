@@ -35,8 +35,6 @@ namespace Autodesk.Revit.DB.Events
             this.failuresAccessor = failuresAccessor;
         }
 
-        internal FailureProcessingResult ProcessingResult { get; private set; } = FailureProcessingResult.Continue;
-
         public FailuresAccessor GetFailuresAccessor()
         {
             return failuresAccessor;
@@ -44,7 +42,6 @@ namespace Autodesk.Revit.DB.Events
 
         public void SetProcessingResult(FailureProcessingResult result)
         {
-            ProcessingResult = result;
         }
     }
 }

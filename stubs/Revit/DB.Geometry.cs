@@ -78,8 +78,6 @@ namespace Autodesk.Revit.DB
 
         public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
         {
-            if (normal.GetLength() < 1e-9)
-                throw new ArgumentException("The normal must not be a zero vector.", nameof(normal));
             return new Plane(normal.Normalize(), origin);
         }
     }
@@ -119,8 +117,6 @@ namespace Autodesk.Revit.DB
 
         public XYZ GetEndPoint(int index)
         {
-            if (index != 0 && index != 1)
-                throw new ArgumentOutOfRangeException(nameof(index));
             return endPoints[index];
         }
     }
@@ -134,8 +130,6 @@ namespace Autodesk.Revit.DB
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
         {
-            if (endpoint1.IsAlmostEqualTo(endpoint2))
-                throw new ArgumentException("The points are too close to each other.");
             return new Line(endpoint1, endpoint2);
         }
     }

@@ -10,13 +10,10 @@ namespace Autodesk.Revit.DB
     {
         private HashSet<ElementId> hiddenCategories = new HashSet<ElementId>();
         private HashSet<ElementId> hiddenElements = new HashSet<ElementId>();
-        private HashSet<ElementId> temporaryHiddenElements = new HashSet<ElementId>();
-        private HashSet<ElementId> temporaryHiddenCategories = new HashSet<ElementId>();
         private XYZ viewDirection;
         private XYZ upDirection;
         private BoundingBoxXYZ cropBox;
         private ViewDisplayModel displayModel = new ViewDisplayModel();
-        private int scale = 12;
 
         internal View(Document document, string name, ViewType viewType, XYZ viewDirection, XYZ upDirection)
             : base(document, Category.GetCategory(document, new ElementId(BuiltInCategory.OST_Views)), name)
@@ -42,22 +39,9 @@ namespace Autodesk.Revit.DB
         public bool AreImportCategoriesHidden { get; set; }
         public TemporaryViewModes TemporaryViewModes { get; private set; }
 
-        internal ViewDisplayBackground Background { get; private set; }
         internal XYZ[] ZoomCorners { get; set; }
 
-        public int Scale
-        {
-            get
-            {
-                return scale;
-            }
-            set
-            {
-                if (value < 1 || value > 24000)
-                    throw new ArgumentOutOfRangeException(nameof(value), "The scale must be between 1 and 24000.");
-                scale = value;
-            }
-        }
+        public int Scale { get; set; } = 12;
 
         public BoundingBoxXYZ CropBox
         {
@@ -96,8 +80,6 @@ namespace Autodesk.Revit.DB
 
         public void SetCategoryHidden(ElementId categoryId, bool hide)
         {
-            if (!CanCategoryBeHidden(categoryId))
-                throw new ArgumentException("The category cannot be hidden in this view.", nameof(categoryId));
             if (hide)
                 hiddenCategories.Add(categoryId);
             else
@@ -106,29 +88,24 @@ namespace Autodesk.Revit.DB
 
         public void HideElements(ICollection<ElementId> elementIdSet)
         {
-            hiddenElements.UnionWith(CheckElements(elementIdSet));
+            hiddenElements.UnionWith(elementIdSet);
         }
 
         public void UnhideElements(ICollection<ElementId> elementIdSet)
         {
-            hiddenElements.ExceptWith(CheckElements(elementIdSet));
+            hiddenElements.ExceptWith(elementIdSet);
         }
 
         public void HideElementsTemporary(ICollection<ElementId> elementIds)
         {
-            temporaryHiddenElements.UnionWith(CheckElements(elementIds));
         }
 
         public void HideElementTemporary(ElementId elementId)
         {
-            HideElementsTemporary(new[] { elementId });
         }
 
         public void HideCategoryTemporary(ElementId categoryId)
         {
-            if (!CanCategoryBeHidden(categoryId))
-                throw new ArgumentException("The category cannot be hidden in this view.", nameof(categoryId));
-            temporaryHiddenCategories.Add(categoryId);
         }
 
         public ViewDisplayModel GetViewDisplayModel()
@@ -138,12 +115,11 @@ namespace Autodesk.Revit.DB
 
         public void SetViewDisplayModel(ViewDisplayModel viewDisplayModel)
         {
-            displayModel = viewDisplayModel?.Copy() ?? throw new ArgumentNullException(nameof(viewDisplayModel));
+            displayModel = viewDisplayModel.Copy();
         }
 
         public void SetBackground(ViewDisplayBackground background)
         {
-            Background = background ?? throw new ArgumentNullException(nameof(background));
         }
 
         public ElementId Duplicate(ViewDuplicateOption duplicateOption)
@@ -153,8 +129,6 @@ namespace Autodesk.Revit.DB
             var copy = (View)CloneAsNew(Document.UniqueViewName(ViewType, Name + " Copy"));
             copy.hiddenCategories = new HashSet<ElementId>(hiddenCategories);
             copy.hiddenElements = new HashSet<ElementId>(hiddenElements);
-            copy.temporaryHiddenElements = new HashSet<ElementId>();
-            copy.temporaryHiddenCategories = new HashSet<ElementId>();
             copy.displayModel = displayModel.Copy();
             copy.TemporaryViewModes = new TemporaryViewModes(copy);
             copy.ZoomCorners = null;
@@ -193,15 +167,6 @@ namespace Autodesk.Revit.DB
         {
             return Origin.Add(RightDirection.Multiply(x)).Add(UpDirection.Multiply(y));
         }
-
-        private IEnumerable<ElementId> CheckElements(ICollection<ElementId> elementIds)
-        {
-            if (elementIds == null || elementIds.Count == 0)
-                throw new ArgumentException("The element set is empty.", nameof(elementIds));
-            if (elementIds.Any(id => Document.GetElement(id) == null))
-                throw new ArgumentException("An element is not in the document.", nameof(elementIds));
-            return elementIds.ToList();
-        }
     }
 
     public class ViewPlan : View
@@ -231,32 +196,25 @@ namespace Autodesk.Revit.DB
             Orient(new XYZ(-1, 1, -1));
         }
 
-        internal ViewOrientation3D SavedOrientation { get; private set; }
-
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
-            if (!(document.GetElement(viewFamilyTypeId) is ViewFamilyType viewFamilyType) || viewFamilyType.ViewFamily != ViewFamily.ThreeDimensional)
-                throw new ArgumentException("The id is not a 3D view family type.", nameof(viewFamilyTypeId));
             return new View3D(document, document.UniqueViewName(ViewType.ThreeD, "3D View"));
         }
 
         public ViewOrientation3D GetOrientation()
         {
-            return new ViewOrientation3D(Origin, UpDirection, ViewDirection.Multiply(-1));
+            return new ViewOrientation3D(ViewDirection.Multiply(-1));
         }
 
         public void OrientTo(XYZ forwardDirection)
         {
             if (locked)
                 throw new InvalidOperationException("The view is locked.");
-            if (forwardDirection == null || forwardDirection.GetLength() < 1e-9)
-                throw new ArgumentException("The direction must not be a zero vector.", nameof(forwardDirection));
             Orient(forwardDirection);
         }
 
         public void SaveOrientation()
         {
-            SavedOrientation = GetOrientation();
         }
 
         public void SaveOrientationAndLock()
@@ -287,15 +245,11 @@ namespace Autodesk.Revit.DB
 
     public class ViewOrientation3D
     {
-        internal ViewOrientation3D(XYZ eyePosition, XYZ upDirection, XYZ forwardDirection)
+        internal ViewOrientation3D(XYZ forwardDirection)
         {
-            EyePosition = eyePosition;
-            UpDirection = upDirection;
             ForwardDirection = forwardDirection;
         }
 
-        public XYZ EyePosition { get; }
-        public XYZ UpDirection { get; }
         public XYZ ForwardDirection { get; }
     }
 
@@ -326,26 +280,13 @@ namespace Autodesk.Revit.DB
     public class TemporaryViewModes
     {
         private readonly View view;
-        private PreviewFamilyVisibilityMode previewFamilyVisibility = PreviewFamilyVisibilityMode.Off;
 
         internal TemporaryViewModes(View view)
         {
             this.view = view;
         }
 
-        public PreviewFamilyVisibilityMode PreviewFamilyVisibility
-        {
-            get
-            {
-                return previewFamilyVisibility;
-            }
-            set
-            {
-                if (!IsValidState(value))
-                    throw new InvalidOperationException("The preview visibility state is not valid for this view.");
-                previewFamilyVisibility = value;
-            }
-        }
+        public PreviewFamilyVisibilityMode PreviewFamilyVisibility { get; set; } = PreviewFamilyVisibilityMode.Off;
 
         public bool IsModeAvailable(TemporaryViewMode mode)
         {
@@ -377,22 +318,13 @@ namespace Autodesk.Revit.DB
 
     public class ViewDisplayBackground
     {
-        private ViewDisplayBackground(Color skyColor, Color horizonColor, Color groundColor)
+        private ViewDisplayBackground()
         {
-            SkyColor = skyColor;
-            HorizonColor = horizonColor;
-            GroundColor = groundColor;
         }
-
-        internal Color SkyColor { get; }
-        internal Color HorizonColor { get; }
-        internal Color GroundColor { get; }
 
         public static ViewDisplayBackground CreateGradient(Color skyColor, Color horizonColor, Color groundColor)
         {
-            if (skyColor == null || horizonColor == null || groundColor == null)
-                throw new ArgumentNullException(skyColor == null ? nameof(skyColor) : horizonColor == null ? nameof(horizonColor) : nameof(groundColor));
-            return new ViewDisplayBackground(skyColor, horizonColor, groundColor);
+            return new ViewDisplayBackground();
         }
     }
 
@@ -400,13 +332,6 @@ namespace Autodesk.Revit.DB
     {
         public Color(byte red, byte green, byte blue)
         {
-            Red = red;
-            Green = green;
-            Blue = blue;
         }
-
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
     }
 }

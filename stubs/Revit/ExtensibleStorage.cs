@@ -7,42 +7,28 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class SchemaBuilder
     {
-        private static readonly Type[] SimpleTypes = { typeof(bool), typeof(byte), typeof(short), typeof(int), typeof(float), typeof(double), typeof(string), typeof(Guid), typeof(ElementId), typeof(XYZ) };
-
         private readonly Guid guid;
-        private readonly List<KeyValuePair<string, Type>> fields = new List<KeyValuePair<string, Type>>();
-        private string schemaName;
+        private readonly List<string> fields = new List<string>();
 
         public SchemaBuilder(Guid guid)
         {
-            if (guid == Guid.Empty)
-                throw new ArgumentException("The schema GUID must not be empty.", nameof(guid));
             this.guid = guid;
         }
 
         public SchemaBuilder SetSchemaName(string schemaName)
         {
-            if (string.IsNullOrWhiteSpace(schemaName))
-                throw new ArgumentException("The schema name must not be empty.", nameof(schemaName));
-            this.schemaName = schemaName;
             return this;
         }
 
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
-            if (string.IsNullOrWhiteSpace(fieldName) || fields.Any(f => f.Key == fieldName))
-                throw new ArgumentException("The field name is empty or already used.", nameof(fieldName));
-            if (!SimpleTypes.Contains(fieldType))
-                throw new ArgumentException("The field type is not supported.", nameof(fieldType));
-            fields.Add(new KeyValuePair<string, Type>(fieldName, fieldType));
+            fields.Add(fieldName);
             return new FieldBuilder();
         }
 
         public Schema Finish()
         {
-            if (schemaName == null)
-                throw new InvalidOperationException("The schema has no name.");
-            return Schema.Register(guid, schemaName, fields);
+            return Schema.Register(guid, fields);
         }
     }
 
@@ -60,30 +46,22 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         private readonly List<Field> fields;
 
-        private Schema(Guid guid, string schemaName, IEnumerable<KeyValuePair<string, Type>> fields)
+        private Schema(Guid guid, IEnumerable<string> fields)
         {
             GUID = guid;
-            SchemaName = schemaName;
-            this.fields = fields.Select(f => new Field(this, f.Key, f.Value)).ToList();
+            this.fields = fields.Select(f => new Field(f)).ToList();
         }
 
         public Guid GUID { get; }
-        public string SchemaName { get; }
 
         public static IList<Schema> ListSchemas()
         {
-            lock (Registry)
-            {
-                return Registry.ToList();
-            }
+            return Registry.ToList();
         }
 
         public static Schema Lookup(Guid guid)
         {
-            lock (Registry)
-            {
-                return Registry.FirstOrDefault(s => s.GUID == guid);
-            }
+            return Registry.FirstOrDefault(s => s.GUID == guid);
         }
 
         public Field GetField(string fieldName)
@@ -95,31 +73,22 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
         }
 
-        internal static Schema Register(Guid guid, string schemaName, IEnumerable<KeyValuePair<string, Type>> fields)
+        internal static Schema Register(Guid guid, IEnumerable<string> fields)
         {
-            lock (Registry)
-            {
-                if (Registry.Any(s => s.GUID == guid))
-                    throw new InvalidOperationException("A schema with the GUID " + guid + " already exists.");
-                var schema = new Schema(guid, schemaName, fields);
-                Registry.Add(schema);
-                return schema;
-            }
+            var schema = new Schema(guid, fields);
+            Registry.Add(schema);
+            return schema;
         }
     }
 
     public class Field : IDisposable
     {
-        internal Field(Schema schema, string fieldName, Type valueType)
+        internal Field(string fieldName)
         {
-            Schema = schema;
             FieldName = fieldName;
-            ValueType = valueType;
         }
 
         public string FieldName { get; }
-        public Type ValueType { get; }
-        internal Schema Schema { get; }
 
         public void Dispose()
         {
@@ -136,7 +105,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Entity(Schema schema)
         {
-            Schema = schema ?? throw new ArgumentNullException(nameof(schema));
+            Schema = schema;
         }
 
         public Schema Schema { get; }
@@ -153,7 +122,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public T Get<T>(Field field)
         {
-            CheckField<T>(field);
+            CheckValid();
             // An unset field reads as the default of its type.
             return values.TryGetValue(field.FieldName, out object value) ? (T)value : default(T);
         }
@@ -165,7 +134,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public void Set<T>(Field field, T value)
         {
-            CheckField<T>(field);
+            CheckValid();
             values[field.FieldName] = value;
         }
 
@@ -184,19 +153,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
             if (!IsValid())
                 throw new InvalidOperationException("The entity is not valid.");
-            return Schema.GetField(fieldName) ?? throw new ArgumentException("The schema has no field \"" + fieldName + "\".", nameof(fieldName));
+            return Schema.GetField(fieldName);
         }
 
-        private void CheckField<T>(Field field)
+        private void CheckValid()
         {
             if (!IsValid())
                 throw new InvalidOperationException("The entity is not valid.");
-            if (field == null)
-                throw new ArgumentNullException(nameof(field));
-            if (field.Schema.GUID != Schema.GUID)
-                throw new ArgumentException("The field belongs to another schema.", nameof(field));
-            if (typeof(T) != field.ValueType)
-                throw new ArgumentException("The field holds " + field.ValueType.Name + ", not " + typeof(T).Name + ".", nameof(field));
         }
     }
 }

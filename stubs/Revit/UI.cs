@@ -40,7 +40,7 @@ namespace Autodesk.Revit.UI
     {
         public UIApplication(Application application)
         {
-            Application = application ?? throw new ArgumentNullException(nameof(application));
+            Application = application;
         }
 
         public Application Application { get; }
@@ -57,8 +57,8 @@ namespace Autodesk.Revit.UI
     {
         public UIDocument(Document document)
         {
-            Document = document ?? throw new ArgumentNullException(nameof(document));
-            Selection = new global::Autodesk.Revit.UI.Selection.Selection(document);
+            Document = document;
+            Selection = new global::Autodesk.Revit.UI.Selection.Selection();
         }
 
         public Document Document { get; }
@@ -72,8 +72,6 @@ namespace Autodesk.Revit.UI
             }
             set
             {
-                if (value == null || value.Document != Document || Document.GetElement(value.Id) != value)
-                    throw new ArgumentException("The view is not a view of this document.", nameof(value));
                 Document.ActiveView = value;
             }
         }
@@ -108,65 +106,45 @@ namespace Autodesk.Revit.UI
 
         public void ZoomAndCenterRectangle(XYZ viewCorner1, XYZ viewCorner2)
         {
-            view.ZoomCorners = new[] { viewCorner1 ?? throw new ArgumentNullException(nameof(viewCorner1)), viewCorner2 ?? throw new ArgumentNullException(nameof(viewCorner2)) };
+            view.ZoomCorners = new[] { viewCorner1, viewCorner2 };
         }
     }
 
     public class UIControlledApplication
     {
-        private readonly List<RibbonPanel> panels = new List<RibbonPanel>();
-
         public UIControlledApplication(Application application)
         {
-            ControlledApplication = application?.ControlledApplication ?? throw new ArgumentNullException(nameof(application));
+            ControlledApplication = application.ControlledApplication;
         }
 
         public ControlledApplication ControlledApplication { get; }
 
         public RibbonPanel CreateRibbonPanel(string panelName)
         {
-            if (string.IsNullOrWhiteSpace(panelName) || panels.Any(p => p.Name == panelName))
-                throw new ArgumentException("The panel name is empty or already used.", nameof(panelName));
-            var panel = new RibbonPanel(panelName);
-            panels.Add(panel);
-            return panel;
+            return new RibbonPanel();
         }
     }
 
     public class RibbonPanel
     {
-        // The items in order; a separator is kept as null.
-        internal readonly List<RibbonItem> Items = new List<RibbonItem>();
-
-        internal RibbonPanel(string name)
+        internal RibbonPanel()
         {
-            Name = name;
         }
-
-        internal string Name { get; }
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {
-            if (itemData == null)
-                throw new ArgumentNullException(nameof(itemData));
-            if (Items.Any(i => i != null && i.Name == itemData.Name))
-                throw new ArgumentException("An item named \"" + itemData.Name + "\" is already on the panel.", nameof(itemData));
             RibbonItem item;
-            if (itemData is PushButtonData pushButtonData)
-                item = new PushButton(pushButtonData);
-            else if (itemData is SplitButtonData splitButtonData)
-                item = new SplitButton(splitButtonData);
-            else if (itemData is PulldownButtonData pulldownButtonData)
-                item = new PulldownButton(pulldownButtonData);
+            if (itemData is PushButtonData)
+                item = new PushButton();
+            else if (itemData is SplitButtonData)
+                item = new SplitButton();
             else
-                throw new ArgumentException("The item data is not supported.", nameof(itemData));
-            Items.Add(item);
+                item = new PulldownButton();
             return item;
         }
 
         public void AddSeparator()
         {
-            Items.Add(null);
         }
     }
 
@@ -174,28 +152,23 @@ namespace Autodesk.Revit.UI
     {
         internal RibbonItemData(string name)
         {
-            if (string.IsNullOrWhiteSpace(name))
-                throw new ArgumentException("The name must not be empty.", nameof(name));
             Name = name;
         }
 
         public string Name { get; }
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
-        internal ContextualHelp ContextualHelp { get; private set; }
 
         public void SetContextualHelp(ContextualHelp contextualHelp)
         {
-            ContextualHelp = contextualHelp;
         }
     }
 
     public abstract class ButtonData : RibbonItemData
     {
-        internal ButtonData(string name, string text)
+        internal ButtonData(string name)
             : base(name)
         {
-            Text = text;
         }
 
         // Kept as object so the class loads where WPF is missing (Mono); only the accessors need it.
@@ -204,29 +177,22 @@ namespace Autodesk.Revit.UI
 
         public ImageSource Image { get => (ImageSource)image; set => image = value; }
         public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
-        internal string Text { get; }
-        internal object RawImage => image;
-        internal object RawLargeImage => largeImage;
     }
 
     public class PushButtonData : ButtonData
     {
         public PushButtonData(string name, string text, string assemblyName, string className)
-            : base(name, text)
+            : base(name)
         {
-            AssemblyName = assemblyName;
-            ClassName = className;
         }
 
         public string AvailabilityClassName { get; set; }
-        internal string AssemblyName { get; }
-        internal string ClassName { get; }
     }
 
     public class PulldownButtonData : ButtonData
     {
         public PulldownButtonData(string name, string text)
-            : base(name, text)
+            : base(name)
         {
         }
     }
@@ -241,34 +207,23 @@ namespace Autodesk.Revit.UI
 
     public abstract class RibbonItem
     {
-        internal RibbonItem(RibbonItemData data)
+        internal RibbonItem()
         {
-            Name = data.Name;
-            ToolTip = data.ToolTip;
-            LongDescription = data.LongDescription;
-            ContextualHelp = data.ContextualHelp;
         }
 
-        public string Name { get; }
         public bool Visible { get; set; } = true;
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
-        internal ContextualHelp ContextualHelp { get; private set; }
 
         public void SetContextualHelp(ContextualHelp contextualHelp)
         {
-            ContextualHelp = contextualHelp;
         }
     }
 
     public abstract class RibbonButton : RibbonItem
     {
-        internal RibbonButton(ButtonData data)
-            : base(data)
+        internal RibbonButton()
         {
-            ItemText = data.Text;
-            image = data.RawImage;
-            largeImage = data.RawLargeImage;
         }
 
         // Kept as object so the class loads where WPF is missing (Mono); only the accessors need it.
@@ -277,46 +232,32 @@ namespace Autodesk.Revit.UI
 
         public ImageSource Image { get => (ImageSource)image; set => image = value; }
         public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
-        internal string ItemText { get; }
     }
 
     public class PushButton : RibbonButton
     {
-        internal PushButton(PushButtonData data)
-            : base(data)
+        internal PushButton()
         {
-            AssemblyName = data.AssemblyName;
-            ClassName = data.ClassName;
-            AvailabilityClassName = data.AvailabilityClassName;
         }
 
         public string AvailabilityClassName { get; set; }
-        internal string AssemblyName { get; }
-        internal string ClassName { get; }
     }
 
     public class PulldownButton : RibbonButton
     {
-        // The buttons under this one, in order.
-        internal readonly List<PushButton> Buttons = new List<PushButton>();
-
-        internal PulldownButton(PulldownButtonData data)
-            : base(data)
+        internal PulldownButton()
         {
         }
 
         public PushButton AddPushButton(PushButtonData buttonData)
         {
-            var button = new PushButton(buttonData ?? throw new ArgumentNullException(nameof(buttonData)));
-            Buttons.Add(button);
-            return button;
+            return new PushButton();
         }
     }
 
     public class SplitButton : PulldownButton
     {
-        internal SplitButton(SplitButtonData data)
-            : base(data)
+        internal SplitButton()
         {
         }
     }
@@ -330,12 +271,7 @@ namespace Autodesk.Revit.UI
     {
         public ContextualHelp(ContextualHelpType helpType, string helpPath)
         {
-            HelpType = helpType;
-            HelpPath = helpPath;
         }
-
-        internal ContextualHelpType HelpType { get; }
-        internal string HelpPath { get; }
     }
 }
 
@@ -343,20 +279,12 @@ namespace Autodesk.Revit.UI.Selection
 {
     public class Selection
     {
-        private readonly Document document;
-
-        internal Selection(Document document)
+        internal Selection()
         {
-            this.document = document;
         }
 
         public void SetElementIds(ICollection<ElementId> elementIds)
         {
-            if (elementIds == null)
-                throw new ArgumentNullException(nameof(elementIds));
-            if (elementIds.Any(id => document.GetElement(id) == null))
-                throw new ArgumentException("An element is not in the document.", nameof(elementIds));
-            document.SelectedIds = elementIds.ToList();
         }
     }
 }
