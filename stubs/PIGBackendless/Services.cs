@@ -1,6 +1,5 @@
 // Stand-in for the Backendless service and its .NET SDK: the services PIG reaches through
 // Backendless, with only the members PIG calls.
-using System;
 using System.Collections.Generic;
 using System.Net;
 using PIGBackendless.Async;

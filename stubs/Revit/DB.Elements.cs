@@ -49,6 +49,11 @@ namespace Autodesk.Revit.DB
         private Dictionary<Guid, Entity> entities = new Dictionary<Guid, Entity>();
         internal Dictionary<BuiltInParameter, Parameter> Parameters = new Dictionary<BuiltInParameter, Parameter>();
 
+        // Elements that only PIG's type filters name, and that the stand-in never creates.
+        internal Element()
+        {
+        }
+
         internal Element(Document document, Category category, string name)
         {
             Document = document;
@@ -154,29 +159,15 @@ namespace Autodesk.Revit.DB
 
     public class FamilyInstance : Element
     {
-        internal FamilyInstance(Document document, Category category, string name)
-            : base(document, category, name)
-        {
-        }
     }
 
     public class GenericForm : Element
     {
-        internal GenericForm(Document document, Category category, string name)
-            : base(document, category, name)
-        {
-        }
-
         public bool IsSolid { get; }
     }
 
     public class CurveElement : Element
     {
-        internal CurveElement(Document document, Category category, string name)
-            : base(document, category, name)
-        {
-        }
-
         public Element LineStyle { get; }
     }
 
@@ -193,18 +184,10 @@ namespace Autodesk.Revit.DB
 
     public class FilledRegion : Element
     {
-        internal FilledRegion(Document document, Category category, string name)
-            : base(document, category, name)
-        {
-        }
     }
 
     public class Control : Element
     {
-        internal Control(Document document, Category category, string name)
-            : base(document, category, name)
-        {
-        }
     }
 
     public class Parameter

@@ -154,7 +154,6 @@ namespace Autodesk.Revit.DB
 
     public enum ExportRange
     {
-        CurrentView = 0,
         SetOfViews = 2,
     }
 
