@@ -277,42 +277,48 @@ namespace PIG
                 if (PIGExternalApp.PIGControlledApp != null)
                 {
                     // The add-in's own save handlers are detached while this method saves, and
-                    // reattached only after the save and the image and catalog copies.
+                    // reattached after the save and the image and catalog copies, even when
+                    // these fail.
                     PIGExternalApp.PIGControlledApp.DocumentSaving -= PIGExternalApp.ControlledApplication_DocumentSaving;
                     PIGExternalApp.PIGControlledApp.DocumentSavingAs -= PIGExternalApp.ControlledApplication_DocumentSavingAs;
                 }
 
-                // PathName changes to the destination after SaveAs, so the source path is kept
-                // here. The catalog text file is copied from this path.
-                var documentOldPath = targetFamilyDocument.PathName;
-                // When the open document already lives at the destination, it is saved in place.
-                // SaveAs to its own path is not used in that case. The path comparison ignores
-                // case.
-                if (isDocumentOpen && targetFamilyDocument.PathName.Equals(destinationFamilyFileName, StringComparison.CurrentCultureIgnoreCase))
+                try
                 {
-                    if (compactFile)
+                    // PathName changes to the destination after SaveAs, so the source path is kept
+                    // here. The catalog text file is copied from this path.
+                    var documentOldPath = targetFamilyDocument.PathName;
+                    // When the open document already lives at the destination, it is saved in place.
+                    // SaveAs to its own path is not used in that case. The path comparison ignores
+                    // case.
+                    if (isDocumentOpen && targetFamilyDocument.PathName.Equals(destinationFamilyFileName, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var savecompact = new SaveOptions();
-                        savecompact.Compact = true;
-                        targetFamilyDocument.Save(savecompact);
+                        if (compactFile)
+                        {
+                            var savecompact = new SaveOptions();
+                            savecompact.Compact = true;
+                            targetFamilyDocument.Save(savecompact);
+                        }
+                        else
+                            targetFamilyDocument.Save();
                     }
                     else
-                        targetFamilyDocument.Save();
-                }
-                else
-                {
-                    targetFamilyDocument.SaveAs(destinationFamilyFileName, saveOptionsAs);
-                }
+                    {
+                        targetFamilyDocument.SaveAs(destinationFamilyFileName, saveOptionsAs);
+                    }
 
-                // After SaveAs, PathName is the destination, so the PNG is written next to the
-                // saved file.
-                SaveExternalImage(targetFamilyDocument, targetFamilyDocument.PathName, loadedView);
-                SaveCatalogTextFile(documentOldPath, destinationFamilyFileName);
-
-                if (PIGExternalApp.PIGControlledApp != null)
+                    // After SaveAs, PathName is the destination, so the PNG is written next to the
+                    // saved file.
+                    SaveExternalImage(targetFamilyDocument, targetFamilyDocument.PathName, loadedView);
+                    SaveCatalogTextFile(documentOldPath, destinationFamilyFileName);
+                }
+                finally
                 {
-                    PIGExternalApp.PIGControlledApp.DocumentSaving += PIGExternalApp.ControlledApplication_DocumentSaving;
-                    PIGExternalApp.PIGControlledApp.DocumentSavingAs += PIGExternalApp.ControlledApplication_DocumentSavingAs;
+                    if (PIGExternalApp.PIGControlledApp != null)
+                    {
+                        PIGExternalApp.PIGControlledApp.DocumentSaving += PIGExternalApp.ControlledApplication_DocumentSaving;
+                        PIGExternalApp.PIGControlledApp.DocumentSavingAs += PIGExternalApp.ControlledApplication_DocumentSavingAs;
+                    }
                 }
             }
             else
@@ -745,7 +751,7 @@ namespace PIG
 
                     Parameter inPlaceParameter = targetFamilyDocument.OwnerFamily.get_Parameter(BuiltInParameter.FAMILY_IS_INPLACE);
                     // The in-place parameter is read only as an integer here.
-                    if (inPlaceParameter != null && inPlaceParameter.StorageType == StorageType.Integer && inPlaceParameter.AsInteger() == 5)
+                    if (inPlaceParameter != null && inPlaceParameter.StorageType == StorageType.Integer && inPlaceParameter.AsInteger() == 1)
                     {
                         ElementId originalGenericFormId = new FilteredElementCollector(targetFamilyDocument).OfClass(typeof(GenericForm)).ToElementIds().ToList().FirstOrDefault();
                         if (originalGenericFormId != null)
@@ -775,7 +781,7 @@ namespace PIG
                     }
 
                     Parameter inPlaceParameter = targetFamilyDocument.OwnerFamily.get_Parameter(BuiltInParameter.FAMILY_IS_INPLACE);
-                    if (inPlaceParameter != null && inPlaceParameter.StorageType == StorageType.Integer && inPlaceParameter.AsInteger() == 5)
+                    if (inPlaceParameter != null && inPlaceParameter.StorageType == StorageType.Integer && inPlaceParameter.AsInteger() == 1)
                     {
                         ElementId originalGenericFormId = new FilteredElementCollector(targetFamilyDocument).OfClass(typeof(GenericForm)).ToElementIds().ToList().FirstOrDefault();
                         if (originalGenericFormId != null)
@@ -1620,7 +1626,7 @@ namespace PIG
             // The setting is a comma-separated list. Each entry is trimmed and matched without
             // regard to case as a substring of every subcategory name. For example, "glass" hides
             // both "Glass" and "Glass Panel".
-            string[] subCatsToHide = PigSettings.PIGgeneralSettings.SubCategoriesToHide?.Split(',');
+            string[] subCatsToHide = PigSettings.PIGgeneralSettings.SubCategoriesToHide?.Split(',') ?? new string[0];
             foreach (string subCatToHide in subCatsToHide)
             {
                 string pinoSubCatToHide = subCatToHide?.Trim().ToLower();

@@ -62,11 +62,6 @@ namespace Autodesk.Revit.DB
             return new List<FailureMessageAccessor>();
         }
 
-        public FailureSeverity GetSeverity()
-        {
-            return FailureSeverity.None;
-        }
-
         public void DeleteWarning(FailureMessageAccessor failure)
         {
         }
@@ -80,6 +75,11 @@ namespace Autodesk.Revit.DB
     {
         internal FailureMessageAccessor()
         {
+        }
+
+        public FailureSeverity GetSeverity()
+        {
+            return FailureSeverity.None;
         }
     }
 }

@@ -82,24 +82,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Outline
-    {
-        public Outline(XYZ minimumPoint, XYZ maximumPoint)
-        {
-            MinimumPoint = minimumPoint;
-            MaximumPoint = maximumPoint;
-        }
-
-        public XYZ MinimumPoint { get; private set; }
-        public XYZ MaximumPoint { get; private set; }
-
-        public void AddPoint(XYZ point)
-        {
-            MinimumPoint = new XYZ(Math.Min(MinimumPoint.X, point.X), Math.Min(MinimumPoint.Y, point.Y), Math.Min(MinimumPoint.Z, point.Z));
-            MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
-        }
-    }
-
     public class BoundingBoxXYZ
     {
         public XYZ Min { get; set; } = new XYZ(0, 0, 0);

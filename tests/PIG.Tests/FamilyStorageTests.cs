@@ -64,6 +64,10 @@ namespace PIG.Tests
             {
                 Assert.True(storage.GetPIGView(views[0]));
                 Assert.False(storage.GetPIGView(views[1]));
+
+                // A view read without a flag leaves the storage able to flag another.
+                storage.SetPIGView(views[2], true);
+                Assert.True(storage.GetPIGView(views[2]));
             }
         }
     }

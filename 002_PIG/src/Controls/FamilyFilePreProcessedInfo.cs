@@ -53,7 +53,7 @@ namespace PIG.Controls
 
                             if (fileStorage.IsInitialized)
                             {
-                                Image thumbnailImage = fileStorage.ThumbnailImage.GetPreviewAsImage();
+                                using Image thumbnailImage = fileStorage.ThumbnailImage.GetPreviewAsImage();
                                 if (thumbnailImage != null)
                                 {
                                     image = new Bitmap(thumbnailImage);
@@ -85,7 +85,7 @@ namespace PIG.Controls
                                         // pass gave exactly -1.
                                         if (fileStorage.IsInitialized && revitFileVersion == -1)
                                         {
-                                            Image thumbnailImage = fileStorage.ThumbnailImage.GetPreviewAsImage();
+                                            using Image thumbnailImage = fileStorage.ThumbnailImage.GetPreviewAsImage();
                                             if (thumbnailImage != null)
                                             {
                                                 image = new Bitmap(thumbnailImage);
@@ -117,6 +117,7 @@ namespace PIG.Controls
                             if (image != null)
                             {
                                 targetImageTmp = Images.Convert(image);
+                                image.Dispose();
                             }
                             else
                             {

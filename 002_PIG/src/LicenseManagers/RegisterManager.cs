@@ -522,18 +522,14 @@ namespace PIG.LicenseManagers
 				try
 				{
 					string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-					double vers = 0.0;
+					Version vers;
 
 					XmlNode updateInfo = xmlDoc.SelectSingleNode("SoftwareInfo/Update");
 					string updateVersion = updateInfo.SelectSingleNode("Version").InnerText;
-					double updatevers = 0.0;
-					if (version != "" && updateVersion != "")
-					{
-						version = version.Replace(".", "");
-						updateVersion = updateVersion.Replace(".", "");
-					}
+					Version updatevers;
 
-					if (Double.TryParse(version, out vers) && Double.TryParse(updateVersion, out updatevers) && updateInfo != null)
+					// Versions are compared part by part, so 1.1.0.0 is newer than 1.0.10.0.
+					if (Version.TryParse(version, out vers) && Version.TryParse(updateVersion, out updatevers) && updateInfo != null)
 						if (updatevers > vers)  // UPDATE AVAILABLE!
 						{
 							string btnName = "  " + updateInfo.SelectSingleNode("Name").InnerText;
@@ -735,6 +731,8 @@ namespace PIG.LicenseManagers
 											new Uri("pack://application:,,,/PIG;component/Resources/pig32.png",
 										System.UriKind.Absolute));
 								}
+
+								cl.Dispose();
 
 								// Only ads whose fields and images all loaded are added.
 								adsButtonsInfo.Add(info);

@@ -61,28 +61,33 @@ namespace PIG.Managers
         {
             App.Application.FailuresProcessing += App_FailuresProcessing;
 
-            using (OpenOptions openOptions = new OpenOptions())
+            try
             {
-                openOptions.Audit = UI.checkAudit.IsChecked.Value;
-                openOptions.AllowOpeningLocalByWrongUser = true;
-
-                int i = 0;
-                if (FilesToUpgrade is not null)
+                using (OpenOptions openOptions = new OpenOptions())
                 {
-                    foreach (FamilyFilePreProcessedInfo currentFamilyFileInfo in FilesToUpgrade.Where(f => f.IsAllowed))
+                    openOptions.Audit = UI.checkAudit.IsChecked.Value;
+                    openOptions.AllowOpeningLocalByWrongUser = true;
+
+                    int i = 0;
+                    if (FilesToUpgrade is not null)
                     {
-                        ProcessFile(openOptions, currentFamilyFileInfo, true);
+                        foreach (FamilyFilePreProcessedInfo currentFamilyFileInfo in FilesToUpgrade.Where(f => f.IsAllowed))
+                        {
+                            ProcessFile(openOptions, currentFamilyFileInfo, true);
 
-                        UI.UpdateFamilyFileStatus(++i);
+                            UI.UpdateFamilyFileStatus(++i);
 
-                        // Cancellation is checked after the status update, so the file in progress
-                        // always finishes and is counted.
-                        if (UI.ProcessCancelled) break;
+                            // Cancellation is checked after the status update, so the file in
+                            // progress always finishes and is counted.
+                            if (UI.ProcessCancelled) break;
+                        }
                     }
                 }
             }
-
-            App.Application.FailuresProcessing -= App_FailuresProcessing;
+            finally
+            {
+                App.Application.FailuresProcessing -= App_FailuresProcessing;
+            }
         }
 
         public void ProcessRegularFiles()
@@ -147,7 +152,7 @@ namespace PIG.Managers
 
             foreach (FailureMessageAccessor f in failList)
             {
-                if (fa.GetSeverity() == FailureSeverity.Warning)
+                if (f.GetSeverity() == FailureSeverity.Warning)
                 {
                     fa.DeleteWarning(f);
                 }

@@ -35,11 +35,14 @@ namespace PIG.Managers
             XYZ halfv = pts[2].Subtract(pts[0]).Multiply(.5);
             XYZ centroid2 = pts[0].Add(halfv).Project(plane);
 
-            // Shifts the square crop from the current crop centre toward the view origin. The huge
-            // Z range keeps depth from clipping anything.
+            // Centres the square crop on the current crop centre. The crop box is in view
+            // coordinates (X right, Y up), so the offset from the view origin is taken along those
+            // directions. The huge Z range keeps depth from clipping anything.
             XYZ viewOriginFix = view.Origin.Subtract(centroid2);
+            viewOriginFix = new XYZ(viewOriginFix.DotProduct(view.RightDirection), viewOriginFix.DotProduct(view.UpDirection), 0);
 
-            BoundingBoxXYZ boundingBoxXYZ = new BoundingBoxXYZ();
+            // The view's own crop box keeps its transform.
+            BoundingBoxXYZ boundingBoxXYZ = view.CropBox;
             boundingBoxXYZ.Min = new XYZ(-size, -size, -99999).Subtract(viewOriginFix);
             boundingBoxXYZ.Max = new XYZ(size, size, 99999).Subtract(viewOriginFix);
 
@@ -84,19 +87,12 @@ namespace PIG.Managers
 
             Plane plane = Plane.CreateByNormalAndOrigin(view.ViewDirection, view.Origin);
 
-            Outline size = new Outline(bbpointList[0], bbpointList[0]);
-
-            foreach (var pt in bbpointList)
-            {
-                size.AddPoint(pt);
-            }
             var centroid = bbpointList.GetCentroid().Project(plane);
 
-            XYZ minp = size.MinimumPoint.Project(plane);
-            XYZ maxp = size.MaximumPoint.Project(plane);
-
-            double sizeX = maxp.Subtract(minp).DotProduct(view.UpDirection);
-            double sizeY = maxp.Subtract(minp).DotProduct(view.RightDirection);
+            // The extents are measured along the view's own up and right directions, so they are
+            // positive whichever way the view faces.
+            double sizeX = bbpointList.Max(p => p.DotProduct(view.UpDirection)) - bbpointList.Min(p => p.DotProduct(view.UpDirection));
+            double sizeY = bbpointList.Max(p => p.DotProduct(view.RightDirection)) - bbpointList.Min(p => p.DotProduct(view.RightDirection));
 
             double halfsize = sizeX > sizeY ? sizeX : sizeY;
 

@@ -61,14 +61,14 @@ namespace PIG.Managers
 
             if (!(pigIDSchema is null || pigEntity is null || pigFieldView is null))
             {
-                // This replaces the cached entity with the one read from the view, so later calls
-                // to SetPIGView write that entity back.
-                pigEntity = targetView.GetEntity(pigIDSchema);
+                // The view's entity is read apart from the cached one, which a view without an
+                // entity would leave invalid for later calls to SetPIGView.
+                Entity viewEntity = targetView.GetEntity(pigIDSchema);
 
-                if (!(pigEntity is null || !pigEntity.IsValid()))
+                if (!(viewEntity is null || !viewEntity.IsValid()))
                 {
                     // Reading by name must match the field name used in CreatePIGSchema.
-                    return pigEntity.Get<bool>("isPIGFieldView");
+                    return viewEntity.Get<bool>("isPIGFieldView");
                 }
             }
             return false;
@@ -355,7 +355,6 @@ namespace PIG.Managers
                             ffpInfo.IsOverriddernSettingUsed = settings.IsOverride;
                             totalFiles.Add(ffpInfo);
                         }
-                        // Documents are left open when the dialog is cancelled.
                         if (closeDocsAfter && !isDocOpen)
                         {
                             doc.Close(false);
@@ -367,6 +366,22 @@ namespace PIG.Managers
             catch (Exception)
             {
                 PIGDialogs.ShowOKDialog("Error processing family", PIGDialogStyle.Error);
+            }
+            finally
+            {
+                // Documents not yet closed, as when the dialog is cancelled or processing fails,
+                // are closed too. Closing one that is already closed fails and is skipped.
+                foreach (Document doc in docs)
+                {
+                    try
+                    {
+                        if (closeDocsAfter && !(openedFamilyDocuments?.Contains(doc.PathName) ?? false))
+                        {
+                            doc.Close(false);
+                        }
+                    }
+                    catch { }
+                }
             }
             // Returns null on error, while a cancelled dialog returns an empty list.
             return default;

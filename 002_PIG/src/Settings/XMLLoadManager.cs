@@ -108,8 +108,8 @@ namespace PIG.Settings
         }
 
         /// <summary>
-        /// Order of attempts: cloud file, then (only on an HTTP protocol error) upload defaults and
-        /// retry the cloud, then the local file. The path embeds the app id, the REST key and the
+        /// Order of attempts: cloud file, then (only on an HTTP protocol error) upload the local
+        /// settings and retry the cloud, then the local file. The path embeds the app id, the REST key and the
         /// company, so it changes per company.
         /// </summary>
         public static PIGSettings LoadCloudSettings()
@@ -153,9 +153,9 @@ namespace PIG.Settings
                 {
                     XMLSaveManager xMLSaveManager = new XMLSaveManager();
 
-                    // newPigSettings is still the default here, so defaults are written locally
-                    // and uploaded. That seeds the company folder before the retry.
-                    XMLSaveManager.SaveXmlSettings(newPigSettings, pigXMLFile);
+                    // The local settings are written back in place and uploaded. That seeds the
+                    // company folder before the retry without losing the user's settings.
+                    XMLSaveManager.SaveXmlSettings(LoadLocalSettings(), pigXMLFile);
 
                     try
                     {

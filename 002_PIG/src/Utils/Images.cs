@@ -40,7 +40,7 @@ namespace PIG.Utils
         /// </summary>
         public static BitmapSource GetBitmapFromStorage(Storage storage)
         {
-            System.Drawing.Image preview = storage.IsInitialized ? storage.ThumbnailImage.GetPreviewAsImage() : null;
+            using System.Drawing.Image preview = storage.IsInitialized ? storage.ThumbnailImage.GetPreviewAsImage() : null;
             return preview != null ? Convert(preview) : ConvertBitmapSource("previewLegacy.png");
         }
     }

@@ -79,10 +79,10 @@ namespace PIG.Views
         /// </summary>
         void OnIncrease(object sender, RoutedEventArgs e)
         {
-            // Steps by exactly 1, and the limit is compared against the value before the step.
+            // Steps by 1, and a step that would pass the maximum stops at it.
             if ((double)GetValue(CurrentNumberProperty) < MaximumNumber)
             {
-                SetValue(CurrentNumberProperty, CurrentNumber + 1);
+                SetValue(CurrentNumberProperty, Math.Min(CurrentNumber + 1, MaximumNumber));
             }
         }
 
@@ -93,7 +93,7 @@ namespace PIG.Views
         {
             if ((double)GetValue(CurrentNumberProperty) > MinimumNumber)
             {
-                SetValue(CurrentNumberProperty, CurrentNumber - 1);
+                SetValue(CurrentNumberProperty, Math.Max(CurrentNumber - 1, MinimumNumber));
             }
         }
 
@@ -120,7 +120,8 @@ namespace PIG.Views
                     var currentValue = CurrentNumber;
                     // Force the Textbox to refresh with the current known good number.
                     // This hack was done because Binding isn't handling 'reverting' if it is bound to its own property value.
-                    SetValue(CurrentNumberProperty, 0.0);
+                    // NaN is never a kept value, so both sets are changes, even from zero.
+                    SetValue(CurrentNumberProperty, double.NaN);
                     SetValue(CurrentNumberProperty, currentValue);
                 }
             }

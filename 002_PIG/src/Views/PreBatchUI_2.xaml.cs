@@ -503,24 +503,26 @@ namespace PIG.Views
 
         private void ConfigureBrowsedFolders(string folderBrowsed)
         {
-            // The empty array is the result when the scan throws, so an unreadable folder is
-            // treated as containing no families.
+            // A scan that throws, such as on an unreadable subfolder, is reported and the folder
+            // chosen before is kept.
             string[] files = new List<string>().ToArray();
             try
             {
-                // The path is stored before the length check, so a rejected folder is still
-                // remembered, but the button text is left unchanged.
-                SourceFamilyFolder = folderBrowsed;
                 // Count() on a string counts characters, so folders whose path is longer than 200
-                // characters are refused.
-                if (SourceFamilyFolder.Count() > 200)
+                // characters are refused, and the folder chosen before is kept.
+                if (folderBrowsed.Count() > 200)
                 {
                     PIGDialogs.ShowOKDialog(PIG.Properties.Resources.DirectoryExceedsLimit, PIGDialogStyle.Warning);
                     return;
                 }
-                files = Directory.GetFiles(SourceFamilyFolder, "*.rfa", SearchOption.AllDirectories);
+                files = Directory.GetFiles(folderBrowsed, "*.rfa", SearchOption.AllDirectories);
+                SourceFamilyFolder = folderBrowsed;
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                PIGDialogs.ShowOKDialog(ex.Message, PIGDialogStyle.Warning);
+                return;
+            }
             if (files.Count() < 1)
             {
                 PIGDialogs.ShowOKDialog(PIG.Properties.Resources.FamiliesNotFound, PIGDialogStyle.Warning);
@@ -583,13 +585,13 @@ namespace PIG.Views
             string[] files = new List<string>().ToArray();
             try
             {
-                TargetFamilyFolder = destBrowsed;
-
-                if (TargetFamilyFolder.Count() > 200)
+                if (destBrowsed.Count() > 200)
                 {
                     PIGDialogs.ShowOKDialog(PIG.Properties.Resources.DestinationDirectoryExceedsLimit, PIGDialogStyle.Warning);
                     return;
                 }
+
+                TargetFamilyFolder = destBrowsed;
 
                 files = Directory.GetFiles(TargetFamilyFolder, "*.rfa", SearchOption.AllDirectories);
             }

@@ -545,9 +545,7 @@ namespace PIG.Views
                         //Remove the ViewInfo object of the litBox.
                         try
                         {
-                            var itemIndex = grid3DCustom.Items.IndexOf(item);
-
-                            this.PIGSettings.PIG3DoverrideSettingsList.RemoveAt(itemIndex);
+                            this.PIGSettings.PIG3DoverrideSettingsList.Remove(item as PIGOverrideSettings);
                         }
                         catch
                         {
