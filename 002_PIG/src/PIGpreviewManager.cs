@@ -285,12 +285,12 @@ namespace PIG
 
                 try
                 {
-                    // PathName changes to the destination after SaveAs, so the source path is kept
-                    // here. The catalog text file is copied from this path.
+                    // PathName changes to the destination after SaveAs, so the source path is
+                    // kept here. The catalog text file is copied from this path.
                     var documentOldPath = targetFamilyDocument.PathName;
-                    // When the open document already lives at the destination, it is saved in place.
-                    // SaveAs to its own path is not used in that case. The path comparison ignores
-                    // case.
+                    // When the open document already lives at the destination, it is saved in
+                    // place. SaveAs to its own path is not used in that case. The path comparison
+                    // ignores case.
                     if (isDocumentOpen && targetFamilyDocument.PathName.Equals(destinationFamilyFileName, StringComparison.CurrentCultureIgnoreCase))
                     {
                         if (compactFile)

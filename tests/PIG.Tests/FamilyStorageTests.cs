@@ -14,7 +14,7 @@ namespace PIG.Tests
     /// </summary>
     public class FamilyStorageTests
     {
-        private static Document OpenFamily()
+        internal static Document OpenFamily()
         {
             string fileName = Path.Combine(TestEnvironment.NewFolder(), "Chair.rfa");
             File.WriteAllText(fileName, string.Empty);

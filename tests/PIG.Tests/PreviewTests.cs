@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using PIG.Managers;
 using Xunit;
@@ -19,9 +17,7 @@ namespace PIG.Tests
         [Fact]
         public void Crop_KeepsTheCropCentreOfAViewFacingAlongANegativeAxis()
         {
-            string fileName = Path.Combine(TestEnvironment.NewFolder(), "Chair.rfa");
-            File.WriteAllText(fileName, string.Empty);
-            Document family = new Application("2024").OpenDocumentFile(fileName);
+            Document family = FamilyStorageTests.OpenFamily();
             // The back elevation looks north, so its right direction is -X.
             View back = new FilteredElementCollector(family).OfClass(typeof(View)).Cast<View>().Single(v => v.Name == "Back");
             back.CropBox = new BoundingBoxXYZ { Min = new XYZ(1, 1, -1), Max = new XYZ(3, 3, 1) };

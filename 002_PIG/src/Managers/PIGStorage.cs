@@ -355,10 +355,6 @@ namespace PIG.Managers
                             ffpInfo.IsOverriddernSettingUsed = settings.IsOverride;
                             totalFiles.Add(ffpInfo);
                         }
-                        if (closeDocsAfter && !isDocOpen)
-                        {
-                            doc.Close(false);
-                        }
                     }
                 }
                 return totalFiles;
@@ -369,8 +365,8 @@ namespace PIG.Managers
             }
             finally
             {
-                // Documents not yet closed, as when the dialog is cancelled or processing fails,
-                // are closed too. Closing one that is already closed fails and is skipped.
+                // Documents are closed here, also when the dialog is cancelled or processing
+                // fails. A document that can't be closed is skipped.
                 foreach (Document doc in docs)
                 {
                     try

@@ -109,8 +109,8 @@ namespace PIG.Settings
 
         /// <summary>
         /// Order of attempts: cloud file, then (only on an HTTP protocol error) upload the local
-        /// settings and retry the cloud, then the local file. The path embeds the app id, the REST key and the
-        /// company, so it changes per company.
+        /// settings and retry the cloud, then the local file. The path embeds the app id, the REST
+        /// key and the company, so it changes per company.
         /// </summary>
         public static PIGSettings LoadCloudSettings()
         {
