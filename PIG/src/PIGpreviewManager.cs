@@ -2,18 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows;
 using PIG.Controls;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using System.Windows.Media;
 using PIG.Settings;
 using PIG.FamilyStorage;
 using PIG.Managers;
 using PIG.Utils;
 using Microsoft.VisualBasic.FileIO;
 
-using Autodesk.Revit.DB.Events;
 
 
 
@@ -34,19 +31,19 @@ namespace PIG
 
         public PIGpreviewManager(bool loadFromCloud)
         {
-            SetDefaulOptions(loadFromCloud);
+            SetDefaultOptions(loadFromCloud);
         }
 
         public PIGpreviewManager(PIGSettings settings)
         {
             // Every run built from explicit settings saves automatically, whatever the loaded
             // settings said.
-            SetDefaulOptions(false);
+            SetDefaultOptions(false);
             PigSettings = settings;
             PigSettings.PIGgeneralSettings.AutoSave = true;
         }
 
-        private void SetDefaulOptions(bool loadFromCloud)
+        private void SetDefaultOptions(bool loadFromCloud)
         {
             ImageExportOptions = new ImageExportOptions();
             // Fit-to-page at 500 pixels wide (horizontal fit) fixes the exported PNG width
@@ -64,13 +61,13 @@ namespace PIG
             if (loadFromCloud)
                 PigSettings = XMLLoadManager.LoadCloudSettings();
             else
-                PigSettings = PIG.Settings.XMLLoadManager.LoadLocalSettings();
+                PigSettings = XMLLoadManager.LoadLocalSettings();
         }
 
-        public Autodesk.Revit.UI.Result Execute(Document targetFamilyDocument, string savePath, bool batchContext, bool canUseInternalOverrideSettings = false, bool isDocumentOpen = false, bool compactFile = false)
+        public Result Execute(Document targetFamilyDocument, string savePath, bool batchContext, bool canUseInternalOverrideSettings = false, bool isDocumentOpen = false, bool compactFile = false)
         {
             if (!targetFamilyDocument.IsFamilyDocument)
-                return Autodesk.Revit.UI.Result.Failed;
+                return Result.Failed;
 
             this.batchContext = batchContext;
 
@@ -116,8 +113,7 @@ namespace PIG
                     // order of the list matters.
                     foreach (PIGOverrideSettings pigPreviewSettings in PigSettings.PIG3DoverrideSettingsList)
                     {
-                        int index = -1;
-                        if (pigPreviewSettings.ContainsCategory(ownerFamilyCategoryId, out index))
+                        if (pigPreviewSettings.ContainsCategory(ownerFamilyCategoryId, out _))
                         {
                             currentPigViewSettings = pigPreviewSettings;
                             break;
@@ -165,7 +161,7 @@ namespace PIG
 
             // The family file keeps its name and moves into savePath. For example, savePath
             // "D:\Out" and "C:\Lib\Door.rfa" give "D:\Out\Door.rfa".
-            string destinationFamilyFileName = savePath + "\\" + System.IO.Path.GetFileName(targetFamilyDocument.PathName);
+            string destinationFamilyFileName = savePath + "\\" + Path.GetFileName(targetFamilyDocument.PathName);
 
             string oldfamilyName = Path.GetFileNameWithoutExtension(targetFamilyDocument.PathName);
             string viewtype = "3D View";
@@ -177,7 +173,7 @@ namespace PIG
             // An oversized destination therefore fails before the transaction starts.
             if ((savePath + "\\" + oldfamilyName + " - " + viewtype + " - " + PigSettings.PIGgeneralSettings.CustomViewName + ".png").Count() > 260)
             {
-                throw new Exception(PIG.Properties.Resources.DestinationDirectoryExceedsLimit);
+                throw new Exception(Properties.Resources.DestinationDirectoryExceedsLimit);
             }
 
             // This runs before the transaction that deletes the old preview views. If one of those
@@ -195,7 +191,7 @@ namespace PIG
                 saveOptionsAs.Compact = true;
             }
 
-            using (var transaction = new Transaction(targetFamilyDocument, PIG.Properties.Resources.TransactionDefault))
+            using (var transaction = new Transaction(targetFamilyDocument, Properties.Resources.TransactionDefault))
             {
                 transaction.Start();
 
@@ -207,7 +203,7 @@ namespace PIG
 
                 if (pigViews != null && pigViews.Count() > 0)
                 {
-                    if (pigViews.Where(z => z.ViewType == ViewType.ThreeD).Where(a => ((View3D)a as View).TemporaryViewModes.PreviewFamilyVisibility == PreviewFamilyVisibilityMode.On).Any())
+                    if (pigViews.Where(z => z.ViewType == ViewType.ThreeD).Where(a => a.TemporaryViewModes.PreviewFamilyVisibility == PreviewFamilyVisibilityMode.On).Any())
                     {
                         PIGExternalApp.PreviewForSimpleLicenseMode = PreviewFamilyVisibilityMode.On;
                     }
@@ -252,13 +248,13 @@ namespace PIG
                     // The view becomes the thumbnail only if the document accepts it for previews.
                     // The same id also goes into the SaveAs options, so the thumbnail holds when
                     // the file is saved under a new name.
-                    DocumentPreviewSettings dps = targetFamilyDocument.GetDocumentPreviewSettings();
-                    if (dps.IsViewIdValidForPreview(loadedView.Id))
+                    DocumentPreviewSettings previewSettings = targetFamilyDocument.GetDocumentPreviewSettings();
+                    if (previewSettings.IsViewIdValidForPreview(loadedView.Id))
                     {
-                        dps.PreviewViewId = loadedView.Id;
+                        previewSettings.PreviewViewId = loadedView.Id;
                         saveOptionsAs.PreviewViewId = loadedView.Id;
                     }
-                    dps.ForceViewUpdate(true);
+                    previewSettings.ForceViewUpdate(true);
                 }
 
                 using (var storage = new PIGStorage())
@@ -328,7 +324,7 @@ namespace PIG
                 SaveExternalImage(targetFamilyDocument, targetFamilyDocument.PathName, loadedView);
             }
 
-            return Autodesk.Revit.UI.Result.Succeeded;
+            return Result.Succeeded;
         }
 
         public static bool IsValidBuiltInCategory(long categoryId)
@@ -427,60 +423,60 @@ namespace PIG
             {
                 View3D view3D = targetView as View3D;
                 ViewOrientation3D viewOrientation3D = view3D.GetOrientation();
-                XYZ vol = viewOrientation3D.ForwardDirection;
+                XYZ forwardDirection = viewOrientation3D.ForwardDirection;
                 // The current forward direction's component sizes are kept and only their signs
                 // change, so the view angle stays the same and only the corner it looks from
                 // changes. The Top cases use negative Z, looking down, and the Bottom cases use
                 // positive Z. For example, (0.58, -0.58, -0.58) becomes (-0.58, 0.58, -0.58) for
                 // TopFrontRight.
-                double a = Math.Abs(vol.X);
-                double b = Math.Abs(vol.Y);
-                double c = Math.Abs(vol.Z);
-                XYZ copyOF_vol = null;
+                double a = Math.Abs(forwardDirection.X);
+                double b = Math.Abs(forwardDirection.Y);
+                double c = Math.Abs(forwardDirection.Z);
+                XYZ newForwardDirection = null;
                 switch (currentViewSettings.PigViewType)
                 {
                     case PIGViewType.TopFrontRight:
                         {
-                            copyOF_vol = new XYZ(-a, b, -c);
+                            newForwardDirection = new XYZ(-a, b, -c);
                             break;
                         }
                     case PIGViewType.TopRightBack:
                         {
-                            copyOF_vol = new XYZ(-a, -b, -c);
+                            newForwardDirection = new XYZ(-a, -b, -c);
                             break;
                         }
                     case PIGViewType.TopBackLeft:
                         {
-                            copyOF_vol = new XYZ(a, -b, -c);
+                            newForwardDirection = new XYZ(a, -b, -c);
                             break;
                         }
                     case PIGViewType.TopLeftFront:
                         {
-                            copyOF_vol = new XYZ(a, b, -c);
+                            newForwardDirection = new XYZ(a, b, -c);
                             break;
                         }
                     case PIGViewType.BottomFrontRight:
                         {
-                            copyOF_vol = new XYZ(-a, b, c);
+                            newForwardDirection = new XYZ(-a, b, c);
                             break;
                         }
                     case PIGViewType.BottomRightBack:
                         {
-                            copyOF_vol = new XYZ(-a, -b, c);
+                            newForwardDirection = new XYZ(-a, -b, c);
                             break;
                         }
                     case PIGViewType.BottomBackLeft:
                         {
-                            copyOF_vol = new XYZ(a, -b, c);
+                            newForwardDirection = new XYZ(a, -b, c);
                             break;
                         }
                     case PIGViewType.BottomLeftFront:
                         {
-                            copyOF_vol = new XYZ(a, b, c);
+                            newForwardDirection = new XYZ(a, b, c);
                             break;
                         }
                 }
-                view3D.OrientTo(copyOF_vol);
+                view3D.OrientTo(newForwardDirection);
                 // A failure to save the orientation is ignored. The view still keeps the
                 // orientation it was given.
                 try
@@ -499,11 +495,11 @@ namespace PIG
         {
             View targetView = null;
 
-            var familyCategryType = targetFamilyDocument.OwnerFamily.FamilyCategory.CategoryType;
+            var familyCategoryType = targetFamilyDocument.OwnerFamily.FamilyCategory.CategoryType;
 
             // Model and internal category families get plan, elevation or 3D views. Annotation
             // families use an existing view, and other category types are rejected when unknown.
-            if (familyCategryType == CategoryType.Model || familyCategryType == CategoryType.Internal)
+            if (familyCategoryType == CategoryType.Model || familyCategoryType == CategoryType.Internal)
             {
                 if (pigCatType == PIGCategoryType.Rebar)
                 {
@@ -526,31 +522,31 @@ namespace PIG
                     // For 2D families the visibility setup happens on the view returned here. That
                     // view is returned even if a later step fails, because the whole block is
                     // wrapped in a try.
-                    var tempRes = HideAnnotationCategories(targetFamilyDocument, targetView);
-                    if (tempRes != null)
+                    var planView = HideAnnotationCategories(targetFamilyDocument, targetView);
+                    if (planView != null)
                     {
                         try
                         {
-                            TurnOnProjectVisibility(tempRes);
+                            TurnOnProjectVisibility(planView);
 
-                            SetScale(tempRes, currentPigViewSettings);
-                            HideFlipControls(tempRes);
+                            SetScale(planView, currentPigViewSettings);
+                            HideFlipControls(planView);
 
-                            if (tempRes.CanModifyDetailLevel())
+                            if (planView.CanModifyDetailLevel())
                             {
-                                tempRes.DetailLevel = currentPigViewSettings.DetailLevel;
+                                planView.DetailLevel = currentPigViewSettings.DetailLevel;
                             }
 
-                            if (tempRes.CanModifyDisplayStyle())
+                            if (planView.CanModifyDisplayStyle())
                             {
                                 AvoidRealistic(currentPigViewSettings);
-                                tempRes.DisplayStyle = currentPigViewSettings.DisplayStyle;
+                                planView.DisplayStyle = currentPigViewSettings.DisplayStyle;
                             }
                         }
                         catch (Exception) { }
                     }
 
-                    return tempRes;
+                    return planView;
 
                 }
                 else
@@ -793,16 +789,16 @@ namespace PIG
 
                 if (PigSettings.PIGgeneralSettings.HideVoidElemens)
                 {
-                    ElementClassFilter geFilter = new ElementClassFilter(typeof(GenericForm));
+                    ElementClassFilter genericFormFilter = new ElementClassFilter(typeof(GenericForm));
                     IList<GenericForm> voidGenericForms = new FilteredElementCollector(targetFamilyDocument)
-                                                                        .WherePasses(geFilter).Cast<GenericForm>()
+                                                                        .WherePasses(genericFormFilter).Cast<GenericForm>()
                                                                         .Where(e => e.IsSolid == false).ToList();
                     if (voidGenericForms.Count > 0)
                     {
                         IList<ElementId> voidGenericFormsIds = new List<ElementId>();
-                        foreach (var vGf in voidGenericForms)
+                        foreach (var voidForm in voidGenericForms)
                         {
-                            voidGenericFormsIds.Add(vGf.Id);
+                            voidGenericFormsIds.Add(voidForm.Id);
                         }
                         targetView.HideElements(voidGenericFormsIds);
                         ForceHideWhenNotHidden(targetView, voidGenericFormsIds);
@@ -810,16 +806,16 @@ namespace PIG
                 }
                 else
                 {
-                    ElementClassFilter geFilter = new ElementClassFilter(typeof(GenericForm));
+                    ElementClassFilter genericFormFilter = new ElementClassFilter(typeof(GenericForm));
                     IList<GenericForm> voidGenericForms = new FilteredElementCollector(targetFamilyDocument)
-                                                                        .WherePasses(geFilter).Cast<GenericForm>()
+                                                                        .WherePasses(genericFormFilter).Cast<GenericForm>()
                                                                         .Where(e => e.IsSolid == false).ToList();
                     if (voidGenericForms.Count > 0)
                     {
                         IList<ElementId> voidGenericFormsIds = new List<ElementId>();
-                        foreach (var vGf in voidGenericForms)
+                        foreach (var voidForm in voidGenericForms)
                         {
-                            voidGenericFormsIds.Add(vGf.Id);
+                            voidGenericFormsIds.Add(voidForm.Id);
                         }
                         targetView.UnhideElements(voidGenericFormsIds);
                     }
@@ -884,7 +880,7 @@ namespace PIG
 
         }
 
-        private static void SetScale(View targetView, PIGViewSettings currentPigSettings)
+        private static void SetScale(View targetView, PIGViewSettings currentPigViewSettings)
         {
             // With a license, the stored scale is used. Without one, the scale is always 1:24. An
             // enum value not listed in the switch leaves the scale unchanged, and any error in
@@ -893,7 +889,7 @@ namespace PIG
             {
                 try
                 {
-                    switch (currentPigSettings.PIGScale)
+                    switch (currentPigViewSettings.PIGScale)
                     {
                         case PIGScale.One:
                             {
@@ -1167,16 +1163,12 @@ namespace PIG
             return targetView;
         }
 
-        private View DefineElevationView(Document targetFamilyDocument, XYZ viewDiretion)
+        private View DefineElevationView(Document targetFamilyDocument, XYZ viewDirection)
         {
             View targetView = null;
 
-            ViewFamilyType elevationViewFamilyType = new FilteredElementCollector(targetFamilyDocument).OfClass(typeof(ViewFamilyType)).Where(e => e is ViewFamilyType).Cast<ViewFamilyType>()
-                .Where(vf => vf.ViewFamily == ViewFamily.Elevation).ToList().FirstOrDefault();
-
-
             View tempElevationView = new FilteredElementCollector(targetFamilyDocument).OfCategory(BuiltInCategory.OST_Views).OfClass(typeof(View)).Cast<View>()
-                .Where(v => v.ViewType == ViewType.Elevation && v.ViewDirection.IsAlmostEqualTo(viewDiretion)).ToList().FirstOrDefault();
+                .Where(v => v.ViewType == ViewType.Elevation && v.ViewDirection.IsAlmostEqualTo(viewDirection)).ToList().FirstOrDefault();
 
             // An elevation facing exactly the requested direction must already exist, otherwise
             // the run stops. If duplicating it fails, the original elevation is used directly.
@@ -1348,31 +1340,31 @@ namespace PIG
                 IList<Category> categoriesToUnhide = new List<Category>();
 
                 if (PigSettings.PIGgeneralSettings.HideDimensions)
-                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_Dimensions)));
+                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_Dimensions)));
                 else
-                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_Dimensions)));
+                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_Dimensions)));
 
 
 
 
                 if (PigSettings.PIGgeneralSettings.HideRefPlanes)
-                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_CLines)));
+                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_CLines)));
                 else
-                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_CLines)));
+                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_CLines)));
 
 
                 if (PigSettings.PIGgeneralSettings.HideRefLines)
-                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_RefLines)));
+                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_RefLines)));
                 else
-                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_RefLines)));
+                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_RefLines)));
 
                 if (PigSettings.PIGgeneralSettings.HideRefPoints)
-                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_Constraints)));
+                    categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_Constraints)));
                 else
-                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_Constraints)));
+                    categoriesToUnhide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_Constraints)));
 
                 // Levels are always hidden, regardless of settings.
-                categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId((long)BuiltInCategory.OST_Levels)));
+                categoriesToHide.Add(Category.GetCategory(targetFamilyDocument, new ElementId(BuiltInCategory.OST_Levels)));
 
                 HideOrUnhideImportedCategories(targetView);
 
@@ -1410,7 +1402,7 @@ namespace PIG
 
         private static void SetHiddenCategories(View targetView, IList<Category> categories, bool hide)
         {
-            var uidoc = new UIDocument((targetView as Element).Document);
+            var uidoc = new UIDocument(targetView.Document);
             // The selection is cleared before categories are hidden.
             uidoc.Selection.SetElementIds(new List<ElementId>());
 
@@ -1431,18 +1423,18 @@ namespace PIG
 
         private static void SetTempHiddenCategories(View targetView, IList<Category> categoriesToHide)
         {
-            IList<ElementFilter> ihe = new List<ElementFilter>();
+            IList<ElementFilter> categoryFilters = new List<ElementFilter>();
             foreach (Category cat in categoriesToHide)
             {
-                ihe.Add(new ElementCategoryFilter(cat.Id));
+                categoryFilters.Add(new ElementCategoryFilter(cat.Id));
             }
 
-            if (ihe.Count > 0)
+            if (categoryFilters.Count > 0)
             {
-                LogicalOrFilter lf = new LogicalOrFilter(ihe);
+                LogicalOrFilter categoryFilter = new LogicalOrFilter(categoryFilters);
                 // Only instances are hidden temporarily, since types are not drawn in a view. An
                 // empty category list skips the collector.
-                IList<ElementId> ids = new FilteredElementCollector((targetView as Element).Document).WherePasses(lf).WhereElementIsNotElementType().ToElementIds().ToList();
+                IList<ElementId> ids = new FilteredElementCollector(targetView.Document).WherePasses(categoryFilter).WhereElementIsNotElementType().ToElementIds().ToList();
                 if (ids.Count > 0)
                 {
                     targetView.HideElementsTemporary(ids);
@@ -1458,16 +1450,16 @@ namespace PIG
 
             try
             {
-                string desFileExt = ".txt";
+                string catalogFileExtension = ".txt";
 
                 // The catalog file sits next to the family file and shares its name. For example,
                 // "C:\Lib\Door.rfa" gives "C:\Lib\Door.txt", which is copied over any existing
                 // file at the destination.
-                var sou = Path.Combine(Path.GetDirectoryName(sourceFamilyFileName), Path.GetFileNameWithoutExtension(sourceFamilyFileName)) + desFileExt;
-                var des = Path.Combine(Path.GetDirectoryName(destinationFamilyFileName), Path.GetFileNameWithoutExtension(destinationFamilyFileName)) + desFileExt;
-                if (System.IO.File.Exists(sou))
+                var sourceCatalogFile = Path.Combine(Path.GetDirectoryName(sourceFamilyFileName), Path.GetFileNameWithoutExtension(sourceFamilyFileName)) + catalogFileExtension;
+                var destinationCatalogFile = Path.Combine(Path.GetDirectoryName(destinationFamilyFileName), Path.GetFileNameWithoutExtension(destinationFamilyFileName)) + catalogFileExtension;
+                if (File.Exists(sourceCatalogFile))
                 {
-                    System.IO.File.Copy(sou, des, true);
+                    File.Copy(sourceCatalogFile, destinationCatalogFile, true);
                 }
             }
             catch
@@ -1487,8 +1479,8 @@ namespace PIG
                 if ((int)PIGExternalApp.LicensePermittion <= 0 || !PigSettings.PIGgeneralSettings.ExportImages )
                     return;
 
-                string directory = System.IO.Path.GetDirectoryName(newFamilyFile);
-                string familyName = System.IO.Path.GetFileNameWithoutExtension(targetFamilyDocument.PathName);
+                string directory = Path.GetDirectoryName(newFamilyFile);
+                string familyName = Path.GetFileNameWithoutExtension(targetFamilyDocument.PathName);
                 // The export file name is the family file path plus the name the export options
                 // generate for the view, plus ".png". After the export, that file is renamed to
                 // "<family>.png" in the same folder. Any existing file of that name is deleted
@@ -1501,12 +1493,12 @@ namespace PIG
                 ImageExportOptions.SetViewsAndSheets(new List<ElementId>() { targetView.Id });
                 targetFamilyDocument.ExportImage(ImageExportOptions);
 
-                if (System.IO.File.Exists(originalImageFile))
+                if (File.Exists(originalImageFile))
                 {
                     string newFileName = familyName + ".png";
                     string newFile = directory + "\\" + newFileName;
-                    if (System.IO.File.Exists(newFile))
-                        System.IO.File.Delete(newFile);
+                    if (File.Exists(newFile))
+                        File.Delete(newFile);
 
                     FileSystem.RenameFile(originalImageFile, newFileName);
                 }
@@ -1523,7 +1515,7 @@ namespace PIG
             {
                 // A gradient background is used only when Background3D is 2, only on 3D or section
                 // views, and only with a license.
-                if (currentPigViewSettings.Background3D == 2)
+                if (currentPigViewSettings.Background3D == (int)PIG3DBackground.Gradient)
                 {
                     if (targetView is View3D || targetView is ViewSection)
                     {
@@ -1621,7 +1613,7 @@ namespace PIG
             if (targetView == null)
                 return;
 
-            Autodesk.Revit.DB.Categories categories = (targetView as Element).Document.Settings.Categories;
+            Categories categories = targetView.Document.Settings.Categories;
 
             // The setting is a comma-separated list. Each entry is trimmed and matched without
             // regard to case as a substring of every subcategory name. For example, "glass" hides
@@ -1629,14 +1621,14 @@ namespace PIG
             string[] subCatsToHide = PigSettings.PIGgeneralSettings.SubCategoriesToHide?.Split(',') ?? new string[0];
             foreach (string subCatToHide in subCatsToHide)
             {
-                string pinoSubCatToHide = subCatToHide?.Trim().ToLower();
-                if (!string.IsNullOrWhiteSpace(pinoSubCatToHide))
+                string subCatNameToHide = subCatToHide?.Trim().ToLower();
+                if (!string.IsNullOrWhiteSpace(subCatNameToHide))
                 {
                     foreach (Category category in categories)
                     {
                         foreach (Category subCategory in category.SubCategories)
                         {
-                            if (subCategory != null && subCategory.Name.Trim().ToLower().Contains(pinoSubCatToHide))
+                            if (subCategory != null && subCategory.Name.Trim().ToLower().Contains(subCatNameToHide))
                             {
                                 if (targetView.CanCategoryBeHidden(subCategory.Id))
                                     targetView.SetCategoryHidden(subCategory.Id, true);
