@@ -20,7 +20,7 @@ namespace PIG.Controls
         public string FileName { get; set; }
         public string FilePath => GetFilePath();
         public string FileCategory { get; set; }
-        public bool IsOverriddernSettingUsed { get; set; }
+        public bool IsOverriddenSettingUsed { get; set; }
 
         public FamilyFileInfo(BitmapSource targetImage, string targetFileName, string fileCategory)
         {

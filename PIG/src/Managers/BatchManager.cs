@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Filemanager;
 using PIG.Controls;
-using PIG.Managers;
 using PIG.Properties;
 using PIG.Utils;
 using PIG.Views;
@@ -145,20 +144,20 @@ namespace PIG.Managers
         /// </summary>
         private void App_FailuresProcessing(object sender, FailuresProcessingEventArgs e)
         {
-            FailuresAccessor fa = e.GetFailuresAccessor();
+            FailuresAccessor failuresAccessor = e.GetFailuresAccessor();
 
-            var failList = fa.GetFailureMessages();
+            var failureMessages = failuresAccessor.GetFailureMessages();
             e.SetProcessingResult(FailureProcessingResult.Continue);
 
-            foreach (FailureMessageAccessor f in failList)
+            foreach (FailureMessageAccessor f in failureMessages)
             {
                 if (f.GetSeverity() == FailureSeverity.Warning)
                 {
-                    fa.DeleteWarning(f);
+                    failuresAccessor.DeleteWarning(f);
                 }
                 else
                 {
-                    fa.ResolveFailure(f);
+                    failuresAccessor.ResolveFailure(f);
                     e.SetProcessingResult(FailureProcessingResult.ProceedWithCommit);
                 }
             }
@@ -170,16 +169,16 @@ namespace PIG.Managers
         /// </summary>
         private static string CreateTimeStamp(string revitVersion)
         {
-            return "R" + revitVersion.ToString() + "  " + DateTime.Now.ToString("MM-dd-yyyy");
+            return "R" + revitVersion + "  " + DateTime.Now.ToString("MM-dd-yyyy");
         }
 
         /// <summary>
         /// Builds target\stamp\relative path, using the current date for the stamp rather than the
         /// instance's cached one.
         /// </summary>
-        public static string CreateFolderStructure(string SaveDiretory, string revitVersion, string currentPathName)
+        public static string CreateFolderStructure(string saveDirectory, string revitVersion, string currentPathName)
         {
-            return SaveDiretory + "\\" + CreateTimeStamp(revitVersion) + "\\" + currentPathName;
+            return saveDirectory + "\\" + CreateTimeStamp(revitVersion) + "\\" + currentPathName;
         }
 
         private string CreateFolderStructure(string SaveDirectory, string currentPathName)
@@ -188,14 +187,14 @@ namespace PIG.Managers
         }
 
         /// <summary>
-        /// FileName is rewritten to the destination path before opening, while saveDirectory keeps
+        /// FileName is rewritten to the destination path before opening, while sourceFilePath keeps
         /// the source path that is actually opened.
         /// </summary>
         private void ProcessFile(OpenOptions openOptions, FamilyFilePreProcessedInfo currentFamilyFileInfo, bool showUpgraded = false)
         {
             if (!File.Exists(currentFamilyFileInfo.FileName))
             {
-                ConverToFailedFile(currentFamilyFileInfo, Resources.FileDoesNotExists);
+                ConvertToFailedFile(currentFamilyFileInfo, Resources.FileDoesNotExists);
                 return;
             }
 
@@ -207,7 +206,7 @@ namespace PIG.Managers
             // destination paths are taken from that folder.
             var originalSourceFamilyFolder = new DirectoryInfo(UI.SourceFamilyFolder).Name;
 
-            string saveDirectory = currentFamilyFileInfo.FileName;
+            string sourceFilePath = currentFamilyFileInfo.FileName;
             if (UI.radioBatch.IsChecked.GetValueOrDefault())
             {
                 if (UI.radioSaveNewLocation.IsChecked.GetValueOrDefault())
@@ -217,12 +216,12 @@ namespace PIG.Managers
                     // subfolder.
                     currentPath = CreateFolderStructure(UI.TargetFamilyFolder, originalSourceFamilyFolder) + currentFamilyFileInfo.FilePath.Replace(UI.SourceFamilyFolder, "");
 
-                    var fileName = Path.GetFileName(saveDirectory);
+                    var fileName = Path.GetFileName(sourceFilePath);
                     // The check is folder plus file name over 250 characters, which keeps the
                     // result below the 260 character Windows path limit with room for a separator.
                     if (currentPath.Count() + fileName.Count() > 250)
                     {
-                        ConverToFailedFile(currentFamilyFileInfo, PIG.Properties.Resources.DestinationDirectoryExceedsLimit);
+                        ConvertToFailedFile(currentFamilyFileInfo, Resources.DestinationDirectoryExceedsLimit);
                         return;
                     }
 
@@ -241,20 +240,20 @@ namespace PIG.Managers
                     lastSlash = "";
                 currentFamilyFileInfo.FileName = currentPath + lastSlash + currentFamilyFileInfo.NameWithoutTrim + ".rfa";
                 currentFamilyFileInfo.FileName = currentFamilyFileInfo.FileName.Replace("\\\\", "\\");
-                using (Autodesk.Revit.DB.FilePath modelPath = new Autodesk.Revit.DB.FilePath(saveDirectory))
+                using (FilePath modelPath = new FilePath(sourceFilePath))
                 {
                     // These checks run after FileName was redirected, so a failed entry reports
                     // the destination name.
                     if (!currentFamilyFileInfo.CanBeProcessed)
                     {
-                        ConverToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
+                        ConvertToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
                         return;
                     }
                     else
                     {
                         if (!currentFamilyFileInfo.WillBeProcessed)
                         {
-                            ConverToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
+                            ConvertToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
                             return;
                         }
                     }
@@ -271,7 +270,7 @@ namespace PIG.Managers
                     catch (Exception ex)
                     {
                         currentFamilyFileInfo.CantBeProcessedReason = ex.Message;
-                        ConverToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
+                        ConvertToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
                         return;
                     }
                 }
@@ -290,7 +289,7 @@ namespace PIG.Managers
                 {
                     if (currentFamilyDoc.IsReadOnly || currentFamilyDoc.IsReadOnlyFile)
                     {
-                        ConverToFailedFile(currentFamilyFileInfo, PIG.Properties.Resources.FileReadOnly);
+                        ConvertToFailedFile(currentFamilyFileInfo, Resources.FileReadOnly);
                         return;
                     }
                 }
@@ -303,8 +302,7 @@ namespace PIG.Managers
                 if (isDocOpen)
                     currentFamilyFileInfo.FileName = currentFamilyDoc.PathName;
 
-                // This cast requires the runtime object to be a FamilyFileProcessedInfo, otherwise
-                // the catch records the failure.
+                // The explicit conversion builds a new processed entry from the pre-processed one.
                 newInfo = (FamilyFileProcessedInfo)currentFamilyFileInfo;
                 newInfo.FileCategory = currentFamilyDoc.OwnerFamily.FamilyCategory.Name;
 
@@ -314,7 +312,7 @@ namespace PIG.Managers
                 newInfo.Image = Images.GetBitmapFromStorage(storage);
 
                 newInfo.Processed = true;
-                newInfo.IsOverriddernSettingUsed = pigManager.PigSettings?.IsOverride ?? false;
+                newInfo.IsOverriddenSettingUsed = pigManager.PigSettings?.IsOverride ?? false;
                 if (showUpgraded)
                 {
                     newInfo.ShowUpgraded = System.Windows.Visibility.Visible;
@@ -325,7 +323,7 @@ namespace PIG.Managers
             catch (Exception ex)
             {
                 currentFamilyFileInfo.CantBeProcessedReason = ex.Message;
-                ConverToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
+                ConvertToFailedFile(currentFamilyFileInfo, currentFamilyFileInfo.CantBeProcessedReason);
                 return;
             }
             finally
@@ -373,9 +371,9 @@ namespace PIG.Managers
         }
 
         /// <summary>
-        /// Records a failed entry with its reason. The same cast requirement applies as on success.
+        /// Records a failed entry with its reason, converted as on success.
         /// </summary>
-        private void ConverToFailedFile(FamilyFilePreProcessedInfo currentFamilyFileInfo, string failedReason)
+        private void ConvertToFailedFile(FamilyFilePreProcessedInfo currentFamilyFileInfo, string failedReason)
         {
             FamilyFileProcessedInfo newInfo = (FamilyFileProcessedInfo)currentFamilyFileInfo;
             newInfo.Processed = false;

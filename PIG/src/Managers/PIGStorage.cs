@@ -220,7 +220,7 @@ namespace PIG.Managers
                         var ffpInfo = FamilyFilePreProcessedInfo.CreateFamilyFileInfoList(new string[] { doc.PathName }, revitVersion, true).FirstOrDefault();
                         if (ffpInfo != null)
                         {
-                            ffpInfo.IsOverriddernSettingUsed = settings.IsOverride;
+                            ffpInfo.IsOverriddenSettingUsed = settings.IsOverride;
                             return ffpInfo;
                         }
                     }
@@ -352,7 +352,7 @@ namespace PIG.Managers
                         var ffpInfo = FamilyFilePreProcessedInfo.CreateFamilyFileInfoList(new string[] { doc.PathName }, revitVersion, true).FirstOrDefault();
                         if (ffpInfo != null)
                         {
-                            ffpInfo.IsOverriddernSettingUsed = settings.IsOverride;
+                            ffpInfo.IsOverriddenSettingUsed = settings.IsOverride;
                             totalFiles.Add(ffpInfo);
                         }
                     }

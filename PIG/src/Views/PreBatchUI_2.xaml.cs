@@ -1,6 +1,4 @@
-using Microsoft.VisualBasic;
 using PIG.Controls;
-using PIG.CustomControls;
 using PIG.FolderSelect;
 using PIG.Managers;
 using PIG.Properties;
@@ -8,17 +6,14 @@ using Autodesk.Revit.UI;
 using System;
 
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
 namespace PIG.Views
@@ -38,7 +33,7 @@ namespace PIG.Views
         private BatchContext currentContext;
         public IList<FamilyFilePreProcessedInfo> FamilyFileInfoList { get; set; }
         public IList<FamilyFilePreProcessedInfo> FamilyToProcess { get; set; }
-        public IList<FamilyFilePreProcessedInfo> FamilyCantBeProcess { get; set; }
+        public IList<FamilyFilePreProcessedInfo> FamilyCantBeProcessed { get; set; }
 
         public ObservableCollection<FamilyFilePreProcessedInfo> SelectedFilesToProcess
         {
@@ -98,14 +93,14 @@ namespace PIG.Views
             // An unset or deleted stored folder falls back to the user's Personal folder, so
             // dialogs always open somewhere that exists.
             if (string.IsNullOrWhiteSpace(PIGExternalApp.SourceFamilyFolder) || !Directory.Exists(PIGExternalApp.SourceFamilyFolder))
-                return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+                return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             return PIGExternalApp.SourceFamilyFolder;
         }
 
         private string GetTargetFamilyFolder()
         {
             if (string.IsNullOrWhiteSpace(PIGExternalApp.TargetFamilyFolder) || !Directory.Exists(PIGExternalApp.TargetFamilyFolder))
-                return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+                return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             return PIGExternalApp.TargetFamilyFolder;
         }
         #endregion
@@ -226,11 +221,11 @@ namespace PIG.Views
             lstReadyFiles.ItemsSource = null;
 
             FamilyToProcess = new List<FamilyFilePreProcessedInfo>();
-            FamilyCantBeProcess = new List<FamilyFilePreProcessedInfo>();
+            FamilyCantBeProcessed = new List<FamilyFilePreProcessedInfo>();
             if (FamilyFileInfoList != null)
             {
                 FamilyToProcess = FamilyFileInfoList.Where(f => f.CanBeProcessed).ToList();
-                FamilyCantBeProcess = FamilyFileInfoList.Where(f => !f.CanBeProcessed).ToList();
+                FamilyCantBeProcessed = FamilyFileInfoList.Where(f => !f.CanBeProcessed).ToList();
 
                 lstReadyFiles.ItemsSource = FamilyToProcess;
                 ConfigureCounters();
@@ -250,9 +245,9 @@ namespace PIG.Views
 
         private void ConfigureCounters()
         {
-            lblTotalNumberOfFiles.Text = (FamilyToProcess.Count() + FamilyCantBeProcess.Count()).ToString();
+            lblTotalNumberOfFiles.Text = (FamilyToProcess.Count() + FamilyCantBeProcessed.Count()).ToString();
             // ReadOnly Configuration
-            int readOnlyCount = FamilyCantBeProcess.Where(f => f.CantProcessCause == CantBeProcessedCause.ReadOnlyFile).Count();
+            int readOnlyCount = FamilyCantBeProcessed.Where(f => f.CantProcessCause == CantBeProcessedCause.ReadOnlyFile).Count();
             if (readOnlyCount > 0)
             {
                 if (readOnlyCount > 1)
@@ -272,7 +267,7 @@ namespace PIG.Views
             }
 
             // Earlier version Configuration
-            int earlierCount = FamilyCantBeProcess.Where(f => f.CantProcessCause == CantBeProcessedCause.SavedInPreviousVersion || f.CantProcessCause == CantBeProcessedCause.FileVersionCouldntBeObtained).Count();
+            int earlierCount = FamilyCantBeProcessed.Where(f => f.CantProcessCause == CantBeProcessedCause.SavedInPreviousVersion || f.CantProcessCause == CantBeProcessedCause.FileVersionCouldntBeObtained).Count();
             if (earlierCount > 0)
             {
                 if (earlierCount > 1)
@@ -294,7 +289,7 @@ namespace PIG.Views
             }
 
             // Later version Configuration
-            int laterCount = FamilyCantBeProcess.Where(f => f.CantProcessCause == CantBeProcessedCause.SavedInLaterVersion).Count();
+            int laterCount = FamilyCantBeProcessed.Where(f => f.CantProcessCause == CantBeProcessedCause.SavedInLaterVersion).Count();
             if (laterCount > 0)
             {
                 if (laterCount > 1)
@@ -328,7 +323,7 @@ namespace PIG.Views
             {
                 // Union removes duplicates, so clicking the upgrade box repeatedly does not add
                 // the same older file twice.
-                FamilyToProcess = FamilyToProcess.Union(FamilyCantBeProcess.Where(f => f.CantProcessCause == CantBeProcessedCause.SavedInPreviousVersion || f.CantProcessCause == CantBeProcessedCause.FileVersionCouldntBeObtained)).ToList();
+                FamilyToProcess = FamilyToProcess.Union(FamilyCantBeProcessed.Where(f => f.CantProcessCause == CantBeProcessedCause.SavedInPreviousVersion || f.CantProcessCause == CantBeProcessedCause.FileVersionCouldntBeObtained)).ToList();
             }
             else
             {
@@ -505,7 +500,7 @@ namespace PIG.Views
         {
             // A scan that throws, such as on an unreadable subfolder, is reported and the folder
             // chosen before is kept.
-            string[] files = new List<string>().ToArray();
+            string[] files = new string[0];
             try
             {
                 // Count() on a string counts characters, so folders whose path is longer than 200
@@ -532,7 +527,7 @@ namespace PIG.Views
                 SourceFamilyFolder = null;
                 FamilyFileInfoList = new List<FamilyFilePreProcessedInfo>();
                 FamilyToProcess = new List<FamilyFilePreProcessedInfo>();
-                FamilyCantBeProcess = new List<FamilyFilePreProcessedInfo>();
+                FamilyCantBeProcessed = new List<FamilyFilePreProcessedInfo>();
                 return;
             }
             else
@@ -582,7 +577,7 @@ namespace PIG.Views
         /// </summary>
         private void ConfigureDestBrowsedFolder(string destBrowsed)
         {
-            string[] files = new List<string>().ToArray();
+            string[] files = new string[0];
             try
             {
                 if (destBrowsed.Count() > 200)
@@ -630,9 +625,9 @@ namespace PIG.Views
 
         private void btnNext_Click(object sender, RoutedEventArgs e)
         {
-            // This flag is true when saving to a new location, despite its name, and it is passed
-            // to CreateFamilyFileInfoList when the info list is built.
-            bool overWriteOption = radioSaveNewLocation.IsChecked.Value;
+            // This flag is true when saving to a new location, and it is passed to
+            // CreateFamilyFileInfoList when the info list is built.
+            bool processReadOnlyFiles = radioSaveNewLocation.IsChecked.Value;
 
             // Selections are cleared on every Next, so the Process and Do-not-process actions
             // never apply to items from the previous step.
@@ -660,7 +655,7 @@ namespace PIG.Views
                         return;
                     }
 
-                    string[] files = new List<string>().ToArray();
+                    string[] files = new string[0];
                     try
                     {
                         // The scan reads SourceFamilyFolder, which falls back to the Personal
@@ -672,7 +667,7 @@ namespace PIG.Views
 
                     if (files != null)
                     {
-                        FamilyFileInfoList = FamilyFilePreProcessedInfo.CreateFamilyFileInfoList(files, CurrentRevitVersion, overWriteOption);
+                        FamilyFileInfoList = FamilyFilePreProcessedInfo.CreateFamilyFileInfoList(files, CurrentRevitVersion, processReadOnlyFiles);
                         NumberOfTotalFiles = FamilyFileInfoList.Count();
                         if (NumberOfTotalFiles < 1)
                         {
@@ -721,7 +716,7 @@ namespace PIG.Views
                         return;
                     }
 
-                    FamilyFileInfoList = FamilyFilePreProcessedInfo.CreateFamilyFileInfoList(OpenedFamilyDocuments, CurrentRevitVersion, overWriteOption);
+                    FamilyFileInfoList = FamilyFilePreProcessedInfo.CreateFamilyFileInfoList(OpenedFamilyDocuments, CurrentRevitVersion, processReadOnlyFiles);
                     NumberOfTotalFiles = FamilyFileInfoList.Count();
 
                     GoToPreviewFiles();
@@ -979,7 +974,7 @@ namespace PIG.Views
 
             txtOverrideSymbol.Visibility = Visibility.Visible;
             txtOverrideLabel.Visibility = Visibility.Visible;
-            string elapsedTime = ConfigureElpasedTime();
+            string elapsedTime = ConfigureElapsedTime();
             if (ProcessCancelled)
             {
                 // When the run is cancelled, the bar stays where it stopped and turns red. Only a
@@ -998,7 +993,7 @@ namespace PIG.Views
         /// The stopwatch is started in GotoProcessing. If completion arrives without it, a fresh
         /// one is created so the method still returns text, which will then be empty.
         /// </summary>
-        private string ConfigureElpasedTime()
+        private string ConfigureElapsedTime()
         {
             if (StopWatch == null)
             {

@@ -81,7 +81,7 @@ namespace PIG.CustomControls
                 if (item != null)
                 {
                     item.Image = result.Image;
-                    item.IsOverriddernSettingUsed = result.IsOverriddernSettingUsed;
+                    item.IsOverriddenSettingUsed = result.IsOverriddenSettingUsed;
                 }
             }
 
