@@ -1,5 +1,3 @@
-using System;
-
 namespace PIG {
     /// <summary>
     /// Enum to determine PIG view type of filtered family 

@@ -57,7 +57,7 @@ namespace PIG
             {
                 // A null, empty or whitespace name falls back to the resource default, so the
                 // stored name is never blank.
-                this.customViewName = String.IsNullOrWhiteSpace(value) ? value = Resources.PIGDefaultViewName : value;
+                this.customViewName = String.IsNullOrWhiteSpace(value) ? Resources.PIGDefaultViewName : value;
             }
         }
 

@@ -1,5 +1,4 @@
 using PIG.Properties;
-using System;
 using System.Linq;
 using System.Windows.Media.Imaging;
 

@@ -56,14 +56,14 @@ namespace PIG.Controls
         /// the current image is the warning icon. Processed stays false, so the error is shown. A
         /// null input gives null.
         /// </summary>
-        public static explicit operator FamilyFileProcessedInfo(FamilyFilePreProcessedInfo v)
+        public static explicit operator FamilyFileProcessedInfo(FamilyFilePreProcessedInfo preProcessedInfo)
         {
-            if (v == null)
+            if (preProcessedInfo == null)
             {
                 return null;
             }
-            var fileProcessedInfo = new FamilyFileProcessedInfo(v.Image, null, v.FileName, v.FileCategory);
-            fileProcessedInfo.RevitVersionThatFileWasSavedIn = v.RevitVersionThatFileWasSavedIn;
+            var fileProcessedInfo = new FamilyFileProcessedInfo(preProcessedInfo.Image, null, preProcessedInfo.FileName, preProcessedInfo.FileCategory);
+            fileProcessedInfo.RevitVersionThatFileWasSavedIn = preProcessedInfo.RevitVersionThatFileWasSavedIn;
             fileProcessedInfo.Image = Images.ConvertBitmapSource("warning64Framed.png");
             return fileProcessedInfo;
         }

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using PIG.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -41,14 +40,12 @@ namespace PIG.Controls
 
         public static IList<PIGCategoryInfo> GetTrussCategories()
         {
-            List<PIGCategoryInfo> threeDPIGCategories = new List<PIGCategoryInfo>();
+            List<PIGCategoryInfo> trussCategories = new List<PIGCategoryInfo>();
 
-            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_StructuralTruss, "Structural Trusses"));
-            // Some categories are built by casting a raw number to BuiltInCategory instead of
-            // using a named member.
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2009600), "Trusses"));
+            trussCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_StructuralTruss, "Structural Trusses"));
+            trussCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Truss, "Trusses"));
 
-            return threeDPIGCategories;
+            return trussCategories;
         }
 
         public static IList<PIGCategoryInfo> GetThreeDPIGCategories()
@@ -83,11 +80,11 @@ namespace PIG.Controls
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Planting, "Planting"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_PlumbingFixtures, "Plumbing Fixtures"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_StairsRailing, "Railings"));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2000948), "Railing Supports"));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_RailingSupport, "Railing Supports"));
             // Some entries take their display name from LabelUtils, so it follows the running
             // Revit language; the others keep fixed English names.
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2000127), LabelUtils.GetLabelFor((BuiltInCategory)(-2000127))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2000949), "Railing Terminator"));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_StairsRailingBaluster, LabelUtils.GetLabelFor(BuiltInCategory.OST_StairsRailingBaluster)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_RailingTermination, "Railing Terminator"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_SecurityDevices, "Security Devices"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Site, "Site"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_SpecialityEquipment, "Specialty Equipment"));
@@ -100,17 +97,17 @@ namespace PIG.Controls
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_TelephoneDevices, "Telephone Devices"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Windows, "Windows"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_CurtainWallPanels, "Curtain Panels"));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2005301), "Boundary Conditions"));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2001046), LabelUtils.GetLabelFor((BuiltInCategory)(-2001046))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2001058), LabelUtils.GetLabelFor((BuiltInCategory)(-2001058))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2001049), LabelUtils.GetLabelFor((BuiltInCategory)(-2001049))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2001055), LabelUtils.GetLabelFor((BuiltInCategory)(-2001055))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2001043), LabelUtils.GetLabelFor((BuiltInCategory)(-2001043))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2001052), LabelUtils.GetLabelFor((BuiltInCategory)(-2001052))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2008231), LabelUtils.GetLabelFor((BuiltInCategory)(-2008231))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2008228), LabelUtils.GetLabelFor((BuiltInCategory)(-2008228))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2008232), LabelUtils.GetLabelFor((BuiltInCategory)(-2008232))));
-            threeDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2008234), LabelUtils.GetLabelFor((BuiltInCategory)(-2008234))));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_BoundaryConditions, "Boundary Conditions"));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Hardscape, LabelUtils.GetLabelFor(BuiltInCategory.OST_Hardscape)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_VerticalCirculation, LabelUtils.GetLabelFor(BuiltInCategory.OST_VerticalCirculation)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_MedicalEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_MedicalEquipment)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_TemporaryStructure, LabelUtils.GetLabelFor(BuiltInCategory.OST_TemporaryStructure)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_FoodServiceEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_FoodServiceEquipment)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Signage, LabelUtils.GetLabelFor(BuiltInCategory.OST_Signage)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_FireProtection, LabelUtils.GetLabelFor(BuiltInCategory.OST_FireProtection)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_AudioVisualDevices, LabelUtils.GetLabelFor(BuiltInCategory.OST_AudioVisualDevices)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_MechanicalControlDevices, LabelUtils.GetLabelFor(BuiltInCategory.OST_MechanicalControlDevices)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_PlumbingEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_PlumbingEquipment)));
 
             return threeDPIGCategories;
         }
@@ -120,8 +117,8 @@ namespace PIG.Controls
             List<PIGCategoryInfo> twoDPIGCategories = new List<PIGCategoryInfo>();
 
             twoDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_DetailComponents, "Detail Items"));
-            twoDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2003000), "Profiles"));
-            twoDPIGCategories.Add(new PIGCategoryInfo((BuiltInCategory)(-2008165), "Division Profiles"));
+            twoDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_ProfileFamilies, "Profiles"));
+            twoDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_DivisionProfile, "Division Profiles"));
 
             return twoDPIGCategories;
         }
@@ -131,25 +128,25 @@ namespace PIG.Controls
         /// ConvertToPIGCategoryInfo and GetPIGLeftCategories split the same list into complementary
         /// parts.
         /// </summary>
-        public static IList<PIGCategoryInfo> ConvertToPIGCategoryInfo(IList<PIGCategoryInfo> targetPIGCategories, IList<long> UsedThreeDPICategories)
+        public static IList<PIGCategoryInfo> ConvertToPIGCategoryInfo(IList<PIGCategoryInfo> targetPIGCategories, IList<long> usedCategoryIds)
         {
             IList<PIGCategoryInfo> usedCategories = new List<PIGCategoryInfo>();
 
             foreach (var targetpigCategory in targetPIGCategories)
             {
-                var prsent = false;
+                var isUsed = false;
 
                 // The loop does not stop at the first match, so duplicate ids in the list still
                 // add a category only once.
-                foreach (var targetUsedThreeDPICategory in UsedThreeDPICategories)
+                foreach (var usedCategoryId in usedCategoryIds)
                 {
-                    if (targetpigCategory.Id == targetUsedThreeDPICategory)
+                    if (targetpigCategory.Id == usedCategoryId)
                     {
-                        prsent = true;
+                        isUsed = true;
                     }
                 }
 
-                if (prsent)
+                if (isUsed)
                 {
                     usedCategories.Add(targetpigCategory);
                 }
@@ -158,23 +155,23 @@ namespace PIG.Controls
             return usedCategories;
         }
 
-        public static IList<PIGCategoryInfo> GetPIGLeftCategories(IList<PIGCategoryInfo> targetPIGCategories, IList<long> UsedThreeDPICategories)
+        public static IList<PIGCategoryInfo> GetPIGLeftCategories(IList<PIGCategoryInfo> targetPIGCategories, IList<long> usedCategoryIds)
         {
             IList<PIGCategoryInfo> leftCategories = new List<PIGCategoryInfo>();
 
             foreach (var targetpigCategory in targetPIGCategories)
             {
-                var prsent = false;
+                var isUsed = false;
 
-                foreach (var targetUsedThreeDPICategory in UsedThreeDPICategories)
+                foreach (var usedCategoryId in usedCategoryIds)
                 {
-                    if (targetpigCategory.Id == targetUsedThreeDPICategory)
+                    if (targetpigCategory.Id == usedCategoryId)
                     {
-                        prsent = true;
+                        isUsed = true;
                     }
                 }
 
-                if (!prsent)
+                if (!isUsed)
                 {
                     leftCategories.Add(targetpigCategory);
                 }
@@ -187,7 +184,7 @@ namespace PIG.Controls
         /// Marks entries in place and returns the same list instance; warnings already set are
         /// never cleared.
         /// </summary>
-        public static IList<PIGCategoryInfo> ThreeDPIGWithAlreadyUsedWarnings(IList<PIGCategoryInfo> targetPIGCategories, IList<PIGCategoryInfo> UsedThreeDPICategories)
+        public static IList<PIGCategoryInfo> ThreeDPIGWithAlreadyUsedWarnings(IList<PIGCategoryInfo> targetPIGCategories, IList<PIGCategoryInfo> usedCategories)
         {
             static bool IsAlreadyPresent(IList<PIGCategoryInfo> currentCategories, PIGCategoryInfo targetpigCategory)
             {
@@ -196,7 +193,7 @@ namespace PIG.Controls
 
             foreach (var targetpigCategory in targetPIGCategories)
             {
-                if (IsAlreadyPresent(UsedThreeDPICategories, targetpigCategory))
+                if (IsAlreadyPresent(usedCategories, targetpigCategory))
                 {
                     targetpigCategory.AlreadyAddedCategoryWarning = Visibility.Visible;
                 }
@@ -208,7 +205,7 @@ namespace PIG.Controls
         /// <summary>
         /// Same as ThreeDPIGWithAlreadyUsedWarnings but matches against raw ids.
         /// </summary>
-        public static IList<PIGCategoryInfo> GetPIGWithAlreadyUsedWarnings(IList<PIGCategoryInfo> targetPIGCategories, IList<long> UsedThreeDPICategories)
+        public static IList<PIGCategoryInfo> GetPIGWithAlreadyUsedWarnings(IList<PIGCategoryInfo> targetPIGCategories, IList<long> usedCategoryIds)
         {
             static bool IsAlreadyPresent(IList<long> currentCategories, PIGCategoryInfo targetpigCategory)
             {
@@ -217,7 +214,7 @@ namespace PIG.Controls
 
             foreach (var targetpigCategory in targetPIGCategories)
             {
-                if (IsAlreadyPresent(UsedThreeDPICategories, targetpigCategory))
+                if (IsAlreadyPresent(usedCategoryIds, targetpigCategory))
                 {
                     targetpigCategory.AlreadyAddedCategoryWarning = Visibility.Visible;
                 }
@@ -296,10 +293,10 @@ namespace PIG.Controls
             return false;
         }
 
-        private static bool IsRebarCategory(long currenCategoryId)
+        private static bool IsRebarCategory(long currentCategoryId)
         {
             // The rebar group is the single id tested here.
-            if ((long)(BuiltInCategory)(-2009013) == currenCategoryId)
+            if ((long)BuiltInCategory.OST_RebarShape == currentCategoryId)
             {
                 return true;
             }

@@ -1,5 +1,3 @@
-using Autodesk.Revit.DB;
-
 namespace Filemanager {
     /// <summary>
     /// Enumerator to specify platform type of family document

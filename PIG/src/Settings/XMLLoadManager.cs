@@ -4,10 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Reflection;
-using System.Windows;
 using System.Xml;
 
 namespace PIG.Settings
@@ -134,8 +130,6 @@ namespace PIG.Settings
                 
                 newPigSettings.IsCloudFile = true;
 
-                XMLSaveManager xMLSaveManager = new XMLSaveManager();
-
                 // A successful download is mirrored to the local file. That save uploads the same
                 // content back to the cloud again.
                 XMLSaveManager.SaveXmlSettings(newPigSettings, pigXMLFile);
@@ -151,8 +145,6 @@ namespace PIG.Settings
                 // fallback.
                 if (ex is System.Net.WebException && (ex as System.Net.WebException).Status == System.Net.WebExceptionStatus.ProtocolError)
                 {
-                    XMLSaveManager xMLSaveManager = new XMLSaveManager();
-
                     // The local settings are written back in place and uploaded. That seeds the
                     // company folder before the retry without losing the user's settings.
                     XMLSaveManager.SaveXmlSettings(LoadLocalSettings(), pigXMLFile);
@@ -283,9 +275,9 @@ namespace PIG.Settings
 
                     this.PIGSettings.PIG3DViewSettings.DetailLevel = GetDetailLevel(pigDetailLevel);
 
-                    // Scale falls back to code 6 when the attribute is absent or blank. Other
+                    // Scale falls back to Twelve when the attribute is absent or blank. Other
                     // fields are read even if blank and depend on the AsInt helper's result.
-                    int targetScale = 6;
+                    int targetScale = (int)PIGScale.Twelve;
 
                     if (!string.IsNullOrWhiteSpace(default3dNode.GetValueFromChildNode("Scale", "Selected")))
                     {
@@ -295,9 +287,7 @@ namespace PIG.Settings
 
                     this.PIGSettings.PIG3DViewSettings.PIGScale = GetPigScale(targetScale);
 
-                    PIGViewSettings newview3dsettings = this.PIGSettings.PIG3DViewSettings;
-
-                    Configure3DBackground(default3dNode, newview3dsettings);
+                    Configure3DBackground(default3dNode, this.PIGSettings.PIG3DViewSettings);
                 }
 
                 // Every "Custom" child becomes one override entry, in document order. Duplicated
@@ -325,8 +315,8 @@ namespace PIG.Settings
                     custom3dOverrideSettings.DetailLevel = GetDetailLevel(pigDetailLevel);
 
                     // Overrides store the raw scale code, not a PIGScale, and get the same default
-                    // of 6 as the default view.
-                    custom3dOverrideSettings.PIGScaleHashCode = 6;
+                    // of Twelve as the default view.
+                    custom3dOverrideSettings.PIGScaleHashCode = (int)PIGScale.Twelve;
 
                     if (!string.IsNullOrWhiteSpace(custom3dNode.GetValueFromChildNode("Scale", "Selected")))
                     {
@@ -347,33 +337,33 @@ namespace PIG.Settings
         /// Each background field is only assigned when present and non-blank, so older files
         /// without these nodes keep the object's existing values.
         /// </summary>
-        private static void Configure3DBackground(XmlNode default3dNode, PIGViewSettings pig3DViewSettings)
+        private static void Configure3DBackground(XmlNode viewNode, PIGViewSettings viewSettings)
         {
-            if (!string.IsNullOrWhiteSpace(default3dNode.GetValueFromChildNode("Background3D", "Selected")))
+            if (!string.IsNullOrWhiteSpace(viewNode.GetValueFromChildNode("Background3D", "Selected")))
             {
 
-                pig3DViewSettings.Background3D = default3dNode.GetValueFromChildNodeAsInt("Background3D", "Selected");
+                viewSettings.Background3D = viewNode.GetValueFromChildNodeAsInt("Background3D", "Selected");
 
             }
 
-            if (!string.IsNullOrWhiteSpace(default3dNode.GetValueFromChildNode("SkyColorValue", "Selected")))
+            if (!string.IsNullOrWhiteSpace(viewNode.GetValueFromChildNode("SkyColorValue", "Selected")))
             {
 
-                pig3DViewSettings.SkyColorValue = default3dNode.GetValueFromChildNodeAsInt("SkyColorValue", "Selected");
+                viewSettings.SkyColorValue = viewNode.GetValueFromChildNodeAsInt("SkyColorValue", "Selected");
 
             }
 
-            if (!string.IsNullOrWhiteSpace(default3dNode.GetValueFromChildNode("HorizonColorValue", "Selected")))
+            if (!string.IsNullOrWhiteSpace(viewNode.GetValueFromChildNode("HorizonColorValue", "Selected")))
             {
 
-                pig3DViewSettings.HorizonColorValue = default3dNode.GetValueFromChildNodeAsInt("HorizonColorValue", "Selected");
+                viewSettings.HorizonColorValue = viewNode.GetValueFromChildNodeAsInt("HorizonColorValue", "Selected");
 
             }
 
-            if (!string.IsNullOrWhiteSpace(default3dNode.GetValueFromChildNode("GroundColorValue", "Selected")))
+            if (!string.IsNullOrWhiteSpace(viewNode.GetValueFromChildNode("GroundColorValue", "Selected")))
             {
 
-                pig3DViewSettings.GroundColorValue = default3dNode.GetValueFromChildNodeAsInt("GroundColorValue", "Selected");
+                viewSettings.GroundColorValue = viewNode.GetValueFromChildNodeAsInt("GroundColorValue", "Selected");
             }
         }
         #endregion
@@ -414,12 +404,12 @@ namespace PIG.Settings
 
             this.PIGSettings.PIGgeneralSettings.CustomViewName = settingsNode.GetValueFromChildNode("View", "Name");
 
-            double view = settingsNode.GetValueFromChildNodeAsDouble("View", "Expansion");
+            double viewExpansion = settingsNode.GetValueFromChildNodeAsDouble("View", "Expansion");
             // Zero, including a missing attribute, means 110. Other values are clamped to 10..200,
             // e.g. 250 becomes 200 and 5 becomes 10.
-            if (view == 0) view = 110;
-            else view = Math.Max(Math.Min(view, 200), 10);
-            this.PIGSettings.PIGgeneralSettings.ViewExpansion = view;
+            if (viewExpansion == 0) viewExpansion = 110;
+            else viewExpansion = Math.Max(Math.Min(viewExpansion, 200), 10);
+            this.PIGSettings.PIGgeneralSettings.ViewExpansion = viewExpansion;
 
             this.PIGSettings.PIGgeneralSettings.AutoSave = settingsNode.GetValueFromChildNodeAsBool("AutoSave", "IsChecked", false);
 

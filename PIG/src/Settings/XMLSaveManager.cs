@@ -1,5 +1,4 @@
 using PIG.LicenseManagers;
-using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
