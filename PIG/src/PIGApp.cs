@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
@@ -15,7 +14,6 @@ using PIG.Settings;
 using PIG.Properties;
 using PIG.Utils;
 using Autodesk.Revit.ApplicationServices;
-using Autodesk.Revit.DB.Visual;
 using PIG.Commands;
 using System;
 
@@ -75,7 +73,7 @@ namespace PIG
         internal static string licenseErrorCode = "";
         internal static string company = "";
 
-        internal static Autodesk.Revit.ApplicationServices.ControlledApplication PIGControlledApp { get; set; }
+        internal static ControlledApplication PIGControlledApp { get; set; }
         internal static UIControlledApplication PIGUIControlledApp { get; set; }
         internal static PIGRibbonContainer PIGRibbonContainer { get; set; }
         internal static Timer Timer { get; set; }
@@ -142,7 +140,7 @@ namespace PIG
 
             // The panel is built only after the licence wait, so SetButtonsVisibility and
             // AddAdButtons see the final startup licence state.
-            CreateRibonPanel(application);
+            CreateRibbonPanel(application);
 
 
             application.ControlledApplication.DocumentSaving += ControlledApplication_DocumentSaving;
@@ -155,7 +153,7 @@ namespace PIG
             CanRun = true;
         }
 
-        private void CreateRibonPanel(UIControlledApplication application)
+        private void CreateRibbonPanel(UIControlledApplication application)
         {
             PIGRibbonContainer = new PIGRibbonContainer();
             PIGRibbonContainer.PIGPanel = application.CreateRibbonPanel(Resources._PIGPanelName);
@@ -359,7 +357,7 @@ namespace PIG
 
 
 
-        private PushButton CreatePushButton(RibbonPanel targetPanel, string targetName, string targetImage, string targetCommand, string targetToolTip, string targetDescrip = "")
+        private PushButton CreatePushButton(RibbonPanel targetPanel, string targetName, string targetImage, string targetCommand, string targetToolTip, string targetDescription = "")
         {
             PushButton pushButton = targetPanel.AddItem(new PushButtonData(targetName, targetName, currentDll, this.nameSpace + targetCommand)) as PushButton;
 
@@ -375,11 +373,11 @@ namespace PIG
             catch { }
 
             pushButton.ToolTip = targetToolTip;
-            pushButton.LongDescription = targetDescrip;
+            pushButton.LongDescription = targetDescription;
             return pushButton;
         }
 
-        private PushButtonData CreatePushButtonData(string targetName, string targetImage, string targetCommand, string targetToolTip, string targetDescrip = "")
+        private PushButtonData CreatePushButtonData(string targetName, string targetImage, string targetCommand, string targetToolTip, string targetDescription = "")
         {
             PushButtonData data = new PushButtonData(targetName, targetName, currentDll, nameSpace + targetCommand);
 
@@ -393,7 +391,7 @@ namespace PIG
             catch { }
 
             data.ToolTip = targetToolTip;
-            data.LongDescription = targetDescrip;
+            data.LongDescription = targetDescription;
 
 
             return data;

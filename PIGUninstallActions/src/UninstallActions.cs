@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.IO;
@@ -41,10 +40,10 @@ namespace PIGUninstallActions
                 {
                     // GetDirectories returns rooted paths, so Path.Combine gives dir unchanged and
                     // only the suffix is appended.
-                    string gameFolderToDelete = Path.Combine(userDirectory, dir) + "\\Appdata\\Roaming\\PIG\\";
-                    if (!String.IsNullOrWhiteSpace(gameFolderToDelete) && Directory.Exists(gameFolderToDelete))
+                    string pigFolderToDelete = Path.Combine(userDirectory, dir) + "\\Appdata\\Roaming\\PIG\\";
+                    if (!String.IsNullOrWhiteSpace(pigFolderToDelete) && Directory.Exists(pigFolderToDelete))
                     {
-                        SafeDeleteDirectory(gameFolderToDelete);
+                        SafeDeleteDirectory(pigFolderToDelete);
                     }
                 }
                 catch
@@ -73,7 +72,7 @@ namespace PIGUninstallActions
         {
             try
             {
-                File.Delete(@file);
+                File.Delete(file);
             }
             catch
             {

@@ -1,15 +1,12 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Ionic.Zlib;
 using PIG.LicenseManagers;
 using PIGBackendless.Async;
 using PIGBackendless.Exception;
 using System;
-using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
-using System.Windows.Threading;
 
 namespace PIG.Commands {
     /// <summary>

@@ -4,13 +4,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using PIGBackendless;
-using Newtonsoft.Json;
 using System.Threading;
-using PIG.Views;
-using PIGBackendless.Data;
-using PIG.Views.License;
 using PIG.LicenseManagers;
-using PIG.Managers;
 
 namespace PIG.Commands {
     /// <summary>
@@ -35,7 +30,7 @@ namespace PIG.Commands {
 
         private void emailGo(string email) {
             object[] args = { email.ToString() };
-            var me = Backendless.CustomService.Invoke<BackendlessUser>("SettingsFixer", "CreateSettingsIfNeeds", args);
+            Backendless.CustomService.Invoke<BackendlessUser>("SettingsFixer", "CreateSettingsIfNeeds", args);
 
             
         }
@@ -43,16 +38,16 @@ namespace PIG.Commands {
         /// <summary>
         /// Each returned item is a dictionary whose "email" entry selects the user to fix.
         /// </summary>
-        private static void Iterate(int page) {
+        private static void Iterate(int offset) {
 
-            object[] args = { page };
-            var custom = Backendless.CustomService.Invoke<List<object>>("SettingsFixer", "SweepAndCreateSettings", args);
+            object[] args = { offset };
+            var users = Backendless.CustomService.Invoke<List<object>>("SettingsFixer", "SweepAndCreateSettings", args);
             
-            foreach (var item in custom) {
+            foreach (var item in users) {
                 object value;
                 ((IDictionary<Object, Object>)item).TryGetValue("email", out value);
                 object[] args2 = { value.ToString() };
-                var me = Backendless.CustomService.Invoke<BackendlessUser>("SettingsFixer", "CreateSettingsIfNeeds", args2);
+                Backendless.CustomService.Invoke<BackendlessUser>("SettingsFixer", "CreateSettingsIfNeeds", args2);
                 // Waits one second between calls, so a full page of 100 users takes at least 100
                 // seconds.
                 Thread.Sleep(1000);

@@ -21,13 +21,13 @@ namespace PIG.Commands {
             }
 
             try {
-                using (PIGpreviewManager pM = new PIGpreviewManager(loadFromCloud: false)) {
+                using (PIGpreviewManager previewManager = new PIGpreviewManager(loadFromCloud: false)) {
                     // When auto save is off in the settings this still returns success.
-                    if (!pM.PigSettings.PIGgeneralSettings.AutoSave)
+                    if (!previewManager.PigSettings.PIGgeneralSettings.AutoSave)
                         return Result.Succeeded;
                     if (!currentFamilyDoc.IsFamilyDocument)
                         return Result.Succeeded;
-                    pM.Execute(currentFamilyDoc, null, batchContext: false, canUseInternalOverrideSettings: true);
+                    previewManager.Execute(currentFamilyDoc, null, batchContext: false, canUseInternalOverrideSettings: true);
                 }
             } catch (Exception exception) {
                 // Errors are shown as a warning instead of being thrown, so the host save goes on.

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using PIG.LicenseManagers;
-using PIG.Managers;
 using PIG.Views;
 
 namespace PIG.Commands {

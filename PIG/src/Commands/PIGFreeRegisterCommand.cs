@@ -15,8 +15,8 @@ namespace PIG.Commands {
             if (PIGExternalApp.LicensePermittion != LicensePermission.NotPermitted)
                 login.ShowDialog();
             else {
-                LicenseLogin cenas = new LicenseLogin(commandData.Application.Application);
-                cenas.ShowDialog();
+                LicenseLogin loginDialog = new LicenseLogin(commandData.Application.Application);
+                loginDialog.ShowDialog();
             }
             return Result.Succeeded;
         }

@@ -2,8 +2,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PIG.Managers;
-using PIG.Views;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using PIG.LicenseManagers;
 
 namespace PIG.Commands {

@@ -2,12 +2,10 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PIG.LicenseManagers;
-using PIG.Managers;
 using PIG.Properties;
 using System;
 using System.IO;
 using PIG.Views;
-using PIG.Controls;
 
 namespace PIG.Commands {
     /// <summary>
@@ -23,7 +21,7 @@ namespace PIG.Commands {
             // CanRun is cleared after each successful save and is expected to be set again by the
             // timer.
             if (PIGExternalApp.LicensePermittion == LicensePermission.Free && !PIGExternalApp.CanRun) {
-                PIGDialogs.ShowOKDialog(Properties.Resources._SaveUpdatePreviewTimeInterval, PIGDialogStyle.Information);
+                PIGDialogs.ShowOKDialog(Resources._SaveUpdatePreviewTimeInterval, PIGDialogStyle.Information);
                 return Result.Cancelled;
             }
 
@@ -42,10 +40,10 @@ namespace PIG.Commands {
                 // The user may cancel Save As, leaving no path.
                 if (string.IsNullOrWhiteSpace(pathName)) throw new Exception(Resources.FileInvalidPath);
 
-                using (PIGpreviewManager pM = new PIGpreviewManager(loadFromCloud: false)) {
+                using (PIGpreviewManager previewManager = new PIGpreviewManager(loadFromCloud: false)) {
                     string dirPath = Path.GetDirectoryName(pathName);
 
-                    pM.Execute(document, dirPath, batchContext: false, canUseInternalOverrideSettings: true, isDocumentOpen: true);
+                    previewManager.Execute(document, dirPath, batchContext: false, canUseInternalOverrideSettings: true, isDocumentOpen: true);
                 }
             } catch (Exception exception) {
                 PIGDialogs.ShowOKDialog(Resources._FileNotSaved + "\n" + exception.Message, PIGDialogStyle.Error);

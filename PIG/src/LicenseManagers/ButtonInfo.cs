@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Media.Imaging;
 
 namespace PIG.LicenseManagers

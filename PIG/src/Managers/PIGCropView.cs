@@ -8,10 +8,10 @@ namespace PIG.Managers
    public static class PIGCropView
     {
         /// <summary>
-        /// crop_expand_perc is a percentage of the content size. Example: a size of 2 at 150 gives
+        /// cropExpandPercent is a percentage of the content size. Example: a size of 2 at 150 gives
         /// a half-width of 3.
         /// </summary>
-        public static void Crop(View view, double crop_expand_perc)
+        public static void Crop(View view, double cropExpandPercent)
         {
             view.CropBoxVisible = true;
             view.CropBoxActive = true;
@@ -24,7 +24,7 @@ namespace PIG.Managers
 
             double size = PIGCropView.GetCropViewSize(view);
 
-            size *= crop_expand_perc / 100;
+            size *= cropExpandPercent / 100;
 
             List<XYZ> pts = new List<XYZ>();
             foreach (Curve curve in axisAlignedRectangle)
@@ -33,12 +33,12 @@ namespace PIG.Managers
             }
 
             XYZ halfv = pts[2].Subtract(pts[0]).Multiply(.5);
-            XYZ centroid2 = pts[0].Add(halfv).Project(plane);
+            XYZ cropCentre = pts[0].Add(halfv).Project(plane);
 
             // Centres the square crop on the current crop centre. The crop box is in view
             // coordinates (X right, Y up), so the offset from the view origin is taken along those
             // directions. The huge Z range keeps depth from clipping anything.
-            XYZ viewOriginFix = view.Origin.Subtract(centroid2);
+            XYZ viewOriginFix = view.Origin.Subtract(cropCentre);
             viewOriginFix = new XYZ(viewOriginFix.DotProduct(view.RightDirection), viewOriginFix.DotProduct(view.UpDirection), 0);
 
             // The view's own crop box keeps its transform.
@@ -91,17 +91,17 @@ namespace PIG.Managers
 
             // The extents are measured along the view's own up and right directions, so they are
             // positive whichever way the view faces.
-            double sizeX = bbpointList.Max(p => p.DotProduct(view.UpDirection)) - bbpointList.Min(p => p.DotProduct(view.UpDirection));
-            double sizeY = bbpointList.Max(p => p.DotProduct(view.RightDirection)) - bbpointList.Min(p => p.DotProduct(view.RightDirection));
+            double sizeUp = bbpointList.Max(p => p.DotProduct(view.UpDirection)) - bbpointList.Min(p => p.DotProduct(view.UpDirection));
+            double sizeRight = bbpointList.Max(p => p.DotProduct(view.RightDirection)) - bbpointList.Min(p => p.DotProduct(view.RightDirection));
 
-            double halfsize = sizeX > sizeY ? sizeX : sizeY;
+            double maxSize = sizeUp > sizeRight ? sizeUp : sizeRight;
 
-            // Both edges are built with the same length halfsize, so A1 equals A2 and the result
-            // is halfsize.
-            XYZ p1 = centroid.Subtract(view.RightDirection.Multiply(halfsize / 2)).Subtract(view.UpDirection.Multiply(halfsize / 2));
-            XYZ p2 = centroid.Add(view.RightDirection.Multiply(halfsize / 2)).Subtract(view.UpDirection.Multiply(halfsize / 2));
-            XYZ p3 = centroid.Subtract(view.RightDirection.Multiply(halfsize / 2)).Add(view.UpDirection.Multiply(halfsize / 2));
-            XYZ p4 = centroid.Add(view.RightDirection.Multiply(halfsize / 2)).Add(view.UpDirection.Multiply(halfsize / 2));
+            // Both edges are built with the same length maxSize, so A1 equals A2 and the result
+            // is maxSize.
+            XYZ p1 = centroid.Subtract(view.RightDirection.Multiply(maxSize / 2)).Subtract(view.UpDirection.Multiply(maxSize / 2));
+            XYZ p2 = centroid.Add(view.RightDirection.Multiply(maxSize / 2)).Subtract(view.UpDirection.Multiply(maxSize / 2));
+            XYZ p3 = centroid.Subtract(view.RightDirection.Multiply(maxSize / 2)).Add(view.UpDirection.Multiply(maxSize / 2));
+            XYZ p4 = centroid.Add(view.RightDirection.Multiply(maxSize / 2)).Add(view.UpDirection.Multiply(maxSize / 2));
 
             double A1 = p1.DistanceTo(p2);
             double A2 = p3.DistanceTo(p4);
