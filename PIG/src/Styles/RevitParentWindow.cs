@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Runtime.Remoting.Channels;
 using System.Windows;
 using System.Windows.Interop;
 
@@ -22,7 +21,7 @@ namespace PIG.Styles
         private const int WS_MAXIMIZEBOX = 0x10000;
         private const int WS_MINIMIZEBOX = 0x20000;
 
-        public static void Set(Window window)
+        public static void SetRevitAsParent(Window window)
         {
             // Owner is the process main window handle, which is Revit's main window when this runs
             // inside Revit.
@@ -30,13 +29,13 @@ namespace PIG.Styles
             { Owner = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle };
 
             // Reading Handle before Show yields a zero handle, so the style change may have no
-            // effect; DisableMinim applies the same change again on Loaded.
+            // effect; HideMinimizeMaximizeButton applies the same change again on Loaded.
             IntPtr hwnd = helper.Handle;
             int value = GetWindowLong(hwnd, GWL_STYLE);
             SetWindowLong(hwnd, GWL_STYLE, value & ~WS_MAXIMIZEBOX & ~WS_MINIMIZEBOX);
         }
 
-        public static void DisableMinim(Window window)
+        public static void HideMinimizeMaximizeButton(Window window)
         {
             WindowInteropHelper helper = new WindowInteropHelper(window);
 

@@ -80,7 +80,7 @@ namespace PIG.Views
         void OnIncrease(object sender, RoutedEventArgs e)
         {
             // Steps by 1, and a step that would pass the maximum stops at it.
-            if ((double)GetValue(CurrentNumberProperty) < MaximumNumber)
+            if (CurrentNumber < MaximumNumber)
             {
                 SetValue(CurrentNumberProperty, Math.Min(CurrentNumber + 1, MaximumNumber));
             }
@@ -91,7 +91,7 @@ namespace PIG.Views
         /// </summary>
         void OnDecrease(object sender, RoutedEventArgs e)
         {
-            if ((double)GetValue(CurrentNumberProperty) > MinimumNumber)
+            if (CurrentNumber > MinimumNumber)
             {
                 SetValue(CurrentNumberProperty, Math.Max(CurrentNumber - 1, MinimumNumber));
             }

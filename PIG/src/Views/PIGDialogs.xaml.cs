@@ -1,9 +1,7 @@
-using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Windows.Media;
 
 namespace PIG.Views
@@ -134,16 +132,16 @@ namespace PIG.Views
         {
             // A transparent 5-wide spacer goes before every button, including the first.
             Separator separator = new Separator();
-            separator.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Transparent);
+            separator.Background = new SolidColorBrush(Colors.Transparent);
             separator.Width = 5;
             dockButtons.Children.Add(separator);
 
-            Button buttonPlus = new Button();
-            buttonPlus.Content = buttonText;
-            buttonPlus.Width = buttonWidth;
-            buttonPlus.Tag = buttonTag;
-            buttonPlus.Click += ButtonsClick;
-            dockButtons.Children.Add(buttonPlus);
+            Button button = new Button();
+            button.Content = buttonText;
+            button.Width = buttonWidth;
+            button.Tag = buttonTag;
+            button.Click += ButtonsClick;
+            dockButtons.Children.Add(button);
         }
 
         private void ButtonsClick(object sender, RoutedEventArgs e)
@@ -174,10 +172,7 @@ namespace PIG.Views
             dialog.ShowDialog();
             // Only "Yes", the first button added with tag 0, gives true; "No" or closing the
             // window (-1) gives false.
-            if (dialog.ClickedButton == 0)
-                return true;
-            else
-                return false;
+            return dialog.ClickedButton == 0;
         }
 
         private class PIGButtonInfo

@@ -1,52 +1,21 @@
 using System;
 using System.ComponentModel;
-using System.ComponentModel.Design;
-using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.IO;
-using System.Management;
 using System.Windows;
-using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Data;
 using System.Windows.Forms;
 
-using Autodesk.Revit.ApplicationServices;
-using Autodesk.Revit.Attributes;
-using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
-using Autodesk.Revit.Exceptions;
-using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Events;
-using Autodesk.Revit.UI.Selection;
-
-using Binding = System.Windows.Data.Binding;
-using Application = System.Windows.Application;
-using CheckBox = System.Windows.Controls.CheckBox;
-using Color = System.Windows.Media.Color;
-using ColorConverter = System.Windows.Media.ColorConverter;
-using ComboBox = System.Windows.Controls.ComboBox;
-using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
-using MessageBox = System.Windows.MessageBox;
 using Path = System.IO.Path;
-using TextBox = System.Windows.Controls.TextBox;
-using ToolTip = System.Windows.Controls.ToolTip;
 
 using PIGSettings = PIG.Settings.PIGSettings;
-using Autodesk.Revit.DB.Electrical;
 using System.Net;
-using System.IO.Compression;
-using Autodesk.Revit.DB.Structure;
 using PIG.LicenseManagers;
 using PIG.Settings;
 using PIGBackendless.Exception;
-using System.Windows.Threading;
-using System.Runtime.Remoting.Contexts;
-using System.Runtime.CompilerServices;
-using System.Windows.Markup;
 
 namespace PIG.Views
 {
@@ -81,7 +50,7 @@ namespace PIG.Views
             RevitParentWindow.SetRevitAsParent(this);
 
             // Roaming AppData folder that holds PIG.config and the default PIGSettings.xml.
-            PIGFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\PIG";
+            PIGFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\PIG";
             PIGConfigFile = PIGFolder + @"\PIG.config";
             PIGXMLFile = PIGFolder + @"\PIGSettings.xml";
             PIGSettings = new PIGSettings();
@@ -232,7 +201,7 @@ namespace PIG.Views
                 
 
             }
-            catch (Exception error)
+            catch (Exception)
             {
                 PIGDialogs.ShowOKDialog(Properties.Resources.SettingsFileCorrupt, PIGDialogStyle.Error);
             }
@@ -276,7 +245,7 @@ namespace PIG.Views
 
                 // The loaded object replaces PIGSettings, so the bindings must be pointed at the
                 // new instance.
-                UpdateWindowBidings();
+                UpdateWindowBindings();
             }
         }
 
@@ -284,7 +253,7 @@ namespace PIG.Views
         /// <summary>
         /// Updates the properties bindings.
         /// </summary>
-        private void UpdateWindowBidings()
+        private void UpdateWindowBindings()
         {
             // to force data binding to refresh on list object
             this.gridWindow.DataContext = null;
@@ -300,11 +269,11 @@ namespace PIG.Views
         {
             // GetProperties returns only public properties, so this notifies EnabledControls and
             // ReadOnlyControls, but not the private settings and path properties.
-            Type anType = this.GetType();
+            Type windowType = this.GetType();
 
-            if (anType != null)
+            if (windowType != null)
             {
-                PropertyInfo[] propInfoArray = anType.GetProperties();
+                PropertyInfo[] propInfoArray = windowType.GetProperties();
 
                 foreach (PropertyInfo propInfo in propInfoArray)
                 {
@@ -371,7 +340,7 @@ namespace PIG.Views
 
                     
                 }
-                catch (Exception error)
+                catch (Exception)
                 {
                     PIGDialogs.ShowOKDialog(Properties.Resources.SettingsFileCorrupt, PIGDialogStyle.Error);
                 }
@@ -458,7 +427,7 @@ namespace PIG.Views
 
             this.PIGSettings = customForm.PIGSettings;
 
-            UpdateWindowBidings();
+            UpdateWindowBindings();
 
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
@@ -587,7 +556,7 @@ namespace PIG.Views
             {
                 // Reset only changes the object in memory; nothing is written until OK or Save as.
                 LoadDefaultSettings();
-                UpdateWindowBidings();
+                UpdateWindowBindings();
             }
         }
 
@@ -622,7 +591,7 @@ namespace PIG.Views
                 PIGDialogs.ShowOKDialog(Properties.Resources.SettingsLoadSyncError, PIGDialogStyle.Warning);
             }
 
-            UpdateWindowBidings();
+            UpdateWindowBindings();
 
             CloudRefresh();
         }
@@ -696,7 +665,7 @@ namespace PIG.Views
                         CloudRefresh();
                         gridWindow.DataContext = PIGSettings;
 
-                        this.UpdateWindowBidings();
+                        this.UpdateWindowBindings();
                         LoadingPanel.Visibility = Visibility.Collapsed;
                         gridWindow.Visibility = Visibility.Visible;
                         ErrorPanel.Visibility = Visibility.Collapsed;

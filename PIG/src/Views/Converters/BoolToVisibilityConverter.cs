@@ -46,9 +46,9 @@ namespace PIG.Views.Converters
             Enum.TryParse<Visibility>(value.ToString(), out visibility);
 
             if (visible)
-                return visibility == Visibility.Visible ? true : false;
+                return visibility == Visibility.Visible;
             else
-                return visibility != Visibility.Visible ? true : false;
+                return visibility != Visibility.Visible;
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider)

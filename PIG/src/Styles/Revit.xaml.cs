@@ -2,11 +2,11 @@ using System.Windows;
 
 namespace PIG.Styles
 {
-    public partial class RevitSy : ResourceDictionary
+    public partial class RevitStyles : ResourceDictionary
     {
         /// <summary>
         /// Code-behind for the x:Class of Revit.xaml; the dictionary has no entries.
         /// </summary>
-        public RevitSy() { }
+        public RevitStyles() { }
     }
 }
