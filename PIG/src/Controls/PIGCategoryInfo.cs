@@ -98,14 +98,14 @@ namespace PIG.Controls
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Windows, "Windows"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_CurtainWallPanels, "Curtain Panels"));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_BoundaryConditions, "Boundary Conditions"));
-            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Hardscape, LabelUtils.GetLabelFor(BuiltInCategory.OST_Hardscape)));
-            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_VerticalCirculation, LabelUtils.GetLabelFor(BuiltInCategory.OST_VerticalCirculation)));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_MedicalEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_MedicalEquipment)));
-            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_TemporaryStructure, LabelUtils.GetLabelFor(BuiltInCategory.OST_TemporaryStructure)));
-            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_FoodServiceEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_FoodServiceEquipment)));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_Signage, LabelUtils.GetLabelFor(BuiltInCategory.OST_Signage)));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_FireProtection, LabelUtils.GetLabelFor(BuiltInCategory.OST_FireProtection)));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_AudioVisualDevices, LabelUtils.GetLabelFor(BuiltInCategory.OST_AudioVisualDevices)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_FoodServiceEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_FoodServiceEquipment)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_VerticalCirculation, LabelUtils.GetLabelFor(BuiltInCategory.OST_VerticalCirculation)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_MEPAncillaryFraming, LabelUtils.GetLabelFor(BuiltInCategory.OST_MEPAncillaryFraming)));
+            threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_FabricationDuctworkStiffeners, LabelUtils.GetLabelFor(BuiltInCategory.OST_FabricationDuctworkStiffeners)));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_MechanicalControlDevices, LabelUtils.GetLabelFor(BuiltInCategory.OST_MechanicalControlDevices)));
             threeDPIGCategories.Add(new PIGCategoryInfo(BuiltInCategory.OST_PlumbingEquipment, LabelUtils.GetLabelFor(BuiltInCategory.OST_PlumbingEquipment)));
 
